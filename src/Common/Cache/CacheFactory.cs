@@ -1,0 +1,82 @@
+using VALRELIO.Runtime.Config;
+using VALRELIO.Runtime.Config.Runtime;
+using System;
+using System.Collections.Generic;
+
+namespace VALRELIO.Runtime.Common.Cache
+{
+    public class CacheFactory
+    {
+        private const string MemoryCache = "MemoryCache";
+        private const string FileCache = "FileCache";
+
+        private static readonly IDictionary<string, ICacheAdapter> CacheTypeDic = new Dictionary<string, ICacheAdapter>();
+
+        /// <summary>
+        /// 缓存实例的值，cacheType或者filettype
+        /// </summary>
+        private static readonly IDictionary<string, ICacheAdapter> CacheDic = new Dictionary<string, ICacheAdapter>();
+        
+        public static ICache GetInstance(string name = null)
+        {
+            if (CacheTypeDic.Count == 0)
+            {
+                lock (CacheTypeDic)
+                {
+                    if (CacheTypeDic.Count == 0)
+                    {
+                        CacheConfigSection cacheConfig = VALRELIOConfigurationManager.GetSection<CacheConfigSection>();
+                        #region CacheConfig
+
+                        if (cacheConfig != null)
+                        {
+                            foreach (var config in cacheConfig.CacheConfigGroup)
+                            {
+                                if (!CacheTypeDic.ContainsKey(config.Name))
+                                {
+                                    Type type = Type.GetType(config.CacheType);
+                                    if (type == null)
+                                    {
+                                        throw new VALRELIOCacheException("000003$CAN_NOT_FOUND_CACHE_TYPE", config.Name);
+                                    }
+                                    CacheTypeDic[config.Name] = Activator.CreateInstance(type, config) as ICacheAdapter;
+                                }
+                            }
+                            #region CacheName
+
+                            foreach (var cacheName in cacheConfig.CacheNames)
+                            {
+                                if (!CacheDic.ContainsKey(cacheName.Name))
+                                {
+                                    CacheDic.Add(cacheName.Name, CacheTypeDic[cacheName.cacheAdapter]);
+                                }
+                            }
+                            #endregion
+
+                        }
+                        #endregion
+
+                        if (!CacheTypeDic.ContainsKey(MemoryCache))
+                        {
+                            CacheTypeDic[MemoryCache] = new MemoryCacheAdapter();
+                        }
+
+                    }
+                }
+            }
+
+            if (name == null)
+            {
+                return CacheTypeDic[MemoryCache].GetInstance(null);//memory
+            }
+
+            if (CacheDic.ContainsKey(name))//配置的名字
+            {
+                return CacheDic[name].GetInstance(name);
+            }
+            return CacheTypeDic[MemoryCache].GetInstance(name);//memory
+
+        }
+
+    }
+}

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Caching;
+using System.Collections.Specialized;
+using System.IO;
+using VALRELIO.Runtime.Common.Logging;
+
+namespace VALRELIO.Runtime.Common.Cache
+{
+    public class FileCache : ObjectCache
+    {
+        /// <summary>
+        /// 一个应用程序域可以有多个FileCache对象
+        /// </summary>
+        private FileCacheItem currentcahce = null;
+
+        private static object lockObj = new object();
+
+        private static readonly IGTPLog logger = VALRELIOLogManager.GetLogger<FileCache>();
+
+        private static Dictionary<string, FileCacheItem> instances = new Dictionary<string, FileCacheItem>();
+
+        public static FileCache Default
+        {
+            get { return new FileCache("Default");}
+        }
+
+        public FileCache(string name, NameValueCollection config = null)
+        {
+            if (instances.ContainsKey(name))
+            {
+                currentcahce = instances[name];
+            }
+            else
+            {
+                currentcahce = new FileCacheItem(name);
+                if (config != null)
+                {
+                    if (config["FileCachePath"] != null)
+                    {
+                        currentcahce.CachePath = config["FileCachePath"];
+
+                    }
+
+                    if (config["CacheSubDirs"] != null)
+                    {
+                        currentcahce.CacheSubDirs = int.Parse(config["CacheSubDirs"]);
+                    }
+                }
+                instances.Add(name, currentcahce);
+            }
+        }
+
+        public override System.Runtime.Caching.CacheEntryChangeMonitor CreateCacheEntryChangeMonitor(IEnumerable<string> keys, string regionName = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override IEnumerator<KeyValuePair<string, object>> GetEnumerator()
+        {
+            throw new NotSupportedException();
+        }
+        /// <summary>
+        /// 判断缓存是否存在
+        /// </summary>
+        /// <param name="key"></param>
+        /// <param name="regionName"></param>
+        /// <returns></returns>
+        public override bool Contains(string key, string regionName = null)
+        {
+            return currentcahce.Contains(key);
+        }
+        /// <summary>
+        /// 如果存在该key的缓存对象，则返回，如不存在，则插入
+        /// </summary>
+        /// <param name="key"></param>
+        /// <param name="value"></param>
+        /// <param name="absoluteExpiration"></param>
+        /// <param name="regionName"></param>
+        /// <returns></returns>
+        public override object AddOrGetExisting(string key, object value, DateTimeOffset absoluteExpiration, string regionName = null)
+        {
+            object cacheObj = Get(key);
+
+            if (Get(key) == null)
+            {
+                Set(key, value, absoluteExpiration);
+                return value;
+            }
+
+            return cacheObj;
+        }
+        
+
+        public override System.Runtime.Caching.CacheItem AddOrGetExisting(System.Runtime.Caching.CacheItem value, System.Runtime.Caching.CacheItemPolicy policy)
+        {
+            var cacheObj = Get(value.Key);
+            if (cacheObj == null)
+            {
+                Set(value, policy);
+                return value;
+            }
+
+            return new CacheItem(value.Key, value.Value);
+        }
+
+        public override object AddOrGetExisting(string key, object value, System.Runtime.Caching.CacheItemPolicy policy, string regionName = null)
+        {
+            var item = new CacheItem(key, value);
+            return AddOrGetExisting(item, policy);
+        }
+
+        public override object Get(string key, string regionName = null)
+        {
+            if (currentcahce[key] == null) 
+                return null;
+            FileCache_Model FileModel = currentcahce[key] as FileCache_Model;
+            FileInfo file = new FileInfo(FileModel.FilePath);
+            if (!file.Exists)
+                return null;
+            object obj = null;
+
+            //缓存过期，则删除该缓存
+            if (DateTime.Now >= FileModel.ExpirationTime)
+            {
+                Remove(key);
+                return null;   
+            }
+            else
+            {
+                obj = SerializeHelper.DeserializeFromBinary(typeof(FileCache_Model), FileModel.FilePath);
+            }            
+
+            return obj;
+
+        }
+
+        public override System.Runtime.Caching.CacheItem GetCacheItem(string key, string regionName = null)
+        {
+            var value = Get(key);
+
+            return new CacheItem(key, value);
+        }
+
+        private string GetFilePath(string key)
+        {
+            string path = "";
+            if (!string.IsNullOrEmpty(currentcahce.CahceName))
+            {
+                path += "\\" + currentcahce.CahceName;
+            }
+            if (currentcahce.CacheSubDirs != 0)
+            {
+                int num = Math.Abs(key.GetHashCode()) % currentcahce.CacheSubDirs;
+                path = path + @"\" + num.ToString();
+            }
+            string[] str2 = key.Split(new char[] { '.' });
+
+            for (int i = 0; i < str2.Length; i++)
+            {
+                path += @"\" + str2[i];
+            }
+            path = DirectoryHelper.GetMapPath(currentcahce.CachePath) + path + ".cache";
+            return path;
+        }
+
+        public override void Set(string key, object value, DateTimeOffset absoluteExpiration, string regionName = null)
+        {
+            string filePath = GetFilePath(key);
+            string dirPath = DirectoryHelper.GetFilePath(filePath);
+
+            //此处需线程同步，防止删除文件时，创建目录，导致不同步
+            lock (lockObj)
+            {
+
+                if (!DirectoryHelper.Exits(dirPath))
+                {
+                    DirectoryHelper.CreateDirectory(dirPath);
+                }
+                FileCache_Model FileModel = new FileCache_Model();
+                FileModel.CreateTime = DateTime.Now;
+                FileModel.ExpirationTime = absoluteExpiration;
+                FileModel.FilePath = filePath;
+                if (!currentcahce.Contains(key))
+                    currentcahce.Add(key, FileModel);
+                SerializeHelper.SerializeToBinary(value, filePath);
+            }
+        }
+
+        public override void Set(System.Runtime.Caching.CacheItem item, System.Runtime.Caching.CacheItemPolicy policy)
+        {
+            Set(item.Key, item.Value, policy);
+        }
+
+        public override void Set(string key, object value, System.Runtime.Caching.CacheItemPolicy policy, string regionName = null)
+        {
+            Set(key, value, policy.AbsoluteExpiration);
+        }
+
+        public override IDictionary<string, object> GetValues(IEnumerable<string> keys, string regionName = null)
+        {
+            IDictionary<string, object> retVal = new Dictionary<string, object>();
+            foreach (var key in keys)
+            {
+                retVal.Add(key, Get(key));
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// 移除缓存
+        /// </summary>
+        /// <param name="key"></param>
+        /// <param name="regionName"></param>
+        /// <returns></returns>
+        public override object Remove(string key, string regionName = null)
+        {
+            object obj = null;
+
+            //使用该对象的锁保证线程安全
+            lock (lockObj)
+            {
+                try
+                {
+                    if (currentcahce.Contains(key))
+                    {
+                        var path = currentcahce[key].FilePath;
+                        currentcahce.Remove(key);
+                        FileInfo file = new FileInfo(path);
+                        if (file.Exists)
+                        {
+                            file.Attributes = FileAttributes.Normal;
+                            file.Delete();
+                        }
+
+                    }
+                }
+                catch (Exception ex)
+                {
+                    logger.WriteTraceLog(LogLevel.Error, ex.Message);
+                    throw ex;
+                }
+            }
+            return obj;
+        }
+
+        /// <summary>
+        /// 当前缓存实体的个数
+        /// </summary>
+        /// <param name="regionName"></param>
+        /// <returns></returns>
+        public override long GetCount(string regionName = null)
+        {
+            return currentcahce.Count;
+        }
+
+        public override System.Runtime.Caching.DefaultCacheCapabilities DefaultCacheCapabilities
+        {
+            get { throw new NotSupportedException(); }
+        }
+
+        public override string Name
+        {
+            get { return currentcahce.CahceName; }
+        }
+
+        public override object this[string key]
+        {
+            get
+            {
+                return currentcahce[key];
+            }
+            set
+            {
+
+            }
+        }
+    }
+}

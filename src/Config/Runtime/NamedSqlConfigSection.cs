@@ -1,0 +1,69 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Xml.Serialization;
+
+namespace VALRELIO.Runtime.Config.Runtime
+{
+    /// <summary>
+    /// 命名SQL配置节点类
+    /// </summary>
+    [Serializable]
+    [XmlRoot("namedSql", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [Section("namedSql")]
+    public class NamedSqlConfigSection : VALRELIOConfigurationSection
+    {
+
+        public override string SectionName
+        {
+            get { return "namedSql"; }
+        }
+        /// <summary>
+        /// 配置加载器
+        /// </summary>
+        [XmlArray("loaders"),XmlArrayItem("loader")]
+        public KeyNamedSqlLoaderCollection Loaders { get; set; }
+        /// <summary>
+        /// 函数标识解析器
+        /// </summary>
+        [XmlElement("resolver")]
+        public AppNamedSqlResolver Resolver { get; set; }
+        
+    }
+
+    /// <summary>
+    /// Loaders are keyed by Name; two loaders with the same name make deserialization throw, as
+    /// KeyedCollection rejects duplicate keys.
+    /// </summary>
+    public class KeyNamedSqlLoaderCollection : KeyedCollection<string, AppNamedSqlLoader>
+    {
+        /// <summary>
+        /// A loader with a null Name cannot be added, since KeyedCollection rejects null keys.
+        /// </summary>
+        protected override string GetKeyForItem(AppNamedSqlLoader item)
+        {
+            return item.Name;
+        }
+    }
+
+    [XmlType("namedSql.Resolver")]
+    public class AppNamedSqlResolver
+    {
+        /// <summary>
+        /// 函数标识解析器
+        /// </summary>
+        [XmlElement("typeResolver")]
+        public string TypeRessolver { get; set; }
+        /// <summary>
+        /// 取值函数
+        /// </summary>
+        [XmlElement("getAccessor")]
+        public string GetAccessor { get; set; }
+        /// <summary>
+        /// 设值函数
+        /// </summary>
+        [XmlElement("setAccessor")]
+        public string SetAccessor { get; set; }
+    }
+
+   
+}
