@@ -232,10 +232,11 @@ namespace VALRELIO.Runtime.Common
         /// <param name="assPath"></param>
         public static void AppendAssemblyFilePath(string assPath)
         {
-            // Paths are stored upper-cased, so entries differing only in case count as duplicates.
-            if(!_AssemblyFilePath.Contains(assPath.ToUpper()))
+            // Entries differing only in case count as duplicates; the path is stored as given, since
+            // file names are case-sensitive on some file systems.
+            if(!_AssemblyFilePath.Exists(p => string.Equals(p, assPath, StringComparison.OrdinalIgnoreCase)))
             {
-                _AssemblyFilePath.Add(assPath.ToUpper());
+                _AssemblyFilePath.Add(assPath);
             }
         }
 

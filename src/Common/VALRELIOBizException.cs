@@ -1,5 +1,4 @@
 using System;
-using VALRELIO.Runtime.Common.Messages;
 
 namespace VALRELIO.Runtime.Common
 {

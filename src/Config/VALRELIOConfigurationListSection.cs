@@ -25,7 +25,7 @@ namespace VALRELIO.Runtime.Config
 
         #region IEnumerable<T> Members
 
-        IEnumerator<T> IEnumerable<T>.GetEnumerator()
+        public IEnumerator<T> GetEnumerator()
         {
             return this._innerList.GetEnumerator();
         }

@@ -123,9 +123,8 @@ namespace VALRELIO.Runtime.Diagnostics
         private Boolean EnabledCounters()
         {
             var section = VALRELIOConfigurationManager.GetSection<DiagnosticsSection>();
-            // Counters are on when the scope is not Off. && binds tighter than ||, so the section
-            // check only matters as part of the Default-scope branch.
-            return PerformanceCounterUtils.PerformanceCountersEnabled ||
+            // All scope turns every set on; Default scope only the sets switched on in the section.
+            return PerformanceCounterUtils.Scope == PerformanceCounterScope.All ||
                 PerformanceCounterUtils.MinimalPerformanceCountersEnabled &&
                 section != null && section.IsEnabled(CountersName);
         }

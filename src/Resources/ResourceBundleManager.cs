@@ -214,6 +214,8 @@ namespace VALRELIO.Runtime.Resources
 
         private static object GetResouceValue(string resxFileName, string resourceId)
         {
+            // The file monitor reports full paths, so the cache is keyed the same way.
+            resxFileName = Path.GetFullPath(resxFileName);
             object resource = null;
             var resouceInfo = _resourceManagerCaches[resxFileName] as ResouceInfo;
             if (resouceInfo == null)

@@ -72,7 +72,7 @@ namespace VALRELIO.Runtime.Common.Cache
             {
                 item.UpdateCallback = (args) =>
                 {
-                    policy.UpdateCallback(args.Key, args.UpdatedCacheItem.Value, this);
+                    policy.UpdateCallback(args.Key, args.Source.Get(args.Key), this);
                 };
             }
             _cache.Set(key, value, item);

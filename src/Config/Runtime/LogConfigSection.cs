@@ -150,6 +150,53 @@ namespace VALRELIO.Runtime.Config.Runtime
 
     }
 
+    /// <summary>
+    /// 日志过滤器
+    /// </summary>
+    public class Filter
+    {
+        /// <summary>
+        /// 过滤器类型
+        /// </summary>
+        [XmlAttribute("type")]
+        public string Type { get; set; }
+
+        /// <summary>
+        /// 过滤条件
+        /// </summary>
+        [XmlAttribute("condition")]
+        public string Condition { get; set; }
+    }
+
+    /// <summary>
+    /// 日志引用
+    /// </summary>
+    public class LogRef
+    {
+        public LogRef()
+        {
+            OutputRefs = new List<OutputRef>();
+        }
+
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+
+        [XmlArray("outputRefs"), XmlArrayItem("outputRef")]
+        public List<OutputRef> OutputRefs { get; set; }
+    }
+
+    /// <summary>
+    /// 输出参数
+    /// </summary>
+    public class Argument
+    {
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+
+        [XmlText]
+        public string Value { get; set; }
+    }
+
     public class OutputRef
     {
 

@@ -9,7 +9,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// and XmlRoot names.
     /// </summary>
     [Serializable]
-	[XmlRoot("messaging", Namespace = "http://www.vendor.example/valrelio/6.0/xsd")]
+	[XmlRoot("messaging", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
 	[Section("messaging")]
     public class MessagingConfigSection: VALRELIOConfigurationSection
     {

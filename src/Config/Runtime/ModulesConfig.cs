@@ -8,7 +8,7 @@ namespace VALRELIO.Runtime.Config.Runtime
 	/// </summary>
 	[Serializable]
 	[Section("modules")]
-	[XmlRoot("modules", Namespace = "http://www.vendor.example/valrelio/6.0/xsd")]
+	[XmlRoot("modules", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
     public class ModulesConfig : VALRELIOConfigurationListSection<ModuleItemConfig>
 	{
 		public override string SectionName

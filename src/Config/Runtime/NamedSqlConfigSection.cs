@@ -45,6 +45,15 @@ namespace VALRELIO.Runtime.Config.Runtime
         }
     }
 
+    /// <summary>
+    /// 命名SQL加载器
+    /// </summary>
+    public class AppNamedSqlLoader
+    {
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+    }
+
     [XmlType("namedSql.Resolver")]
     public class AppNamedSqlResolver
     {

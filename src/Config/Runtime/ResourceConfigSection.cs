@@ -51,6 +51,15 @@ namespace VALRELIO.Runtime.Config.Runtime
         }
     }
 
+    /// <summary>
+    /// 资源加载器
+    /// </summary>
+    public class AppResourceLoader
+    {
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+    }
+
     [XmlType("item")]
     public class AppResourceItem
     {

@@ -165,6 +165,47 @@ namespace VALRELIO.Runtime.Config.Runtime
         public bool IsStatic { get; set; }
     }
 
+    /// <summary>
+    /// 脚本变量定义
+    /// </summary>
+    [XmlType("variable")]
+    public class AppVariable
+    {
+        /// <summary>
+        /// 变量名称
+        /// </summary>
+        [XmlElement("name")]
+        public string Name { get; set; }
+        /// <summary>
+        /// 变量值的类型全路径名
+        /// </summary>
+        [XmlElement("typeName")]
+        public string TypeName { get; set; }
+        /// <summary>
+        /// 变量值
+        /// </summary>
+        [XmlElement("value")]
+        public string Value { get; set; }
+    }
+
+    /// <summary>
+    /// 脚本函数所在程序集
+    /// </summary>
+    [XmlType("scriptAssembly")]
+    public class ScriptAssembly
+    {
+        /// <summary>
+        /// 程序集文件路径
+        /// </summary>
+        [XmlElement("path")]
+        public string Path { get; set; }
+        /// <summary>
+        /// 程序集名称
+        /// </summary>
+        [XmlElement("assemblyName")]
+        public string AssemblyName { get; set; }
+    }
+
     #region KeyScriptCollection
 
     /// <summary>

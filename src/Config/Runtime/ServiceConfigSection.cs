@@ -81,6 +81,15 @@ namespace VALRELIO.Runtime.Config.Runtime
         }
     }
 
+    /// <summary>
+    /// 服务宿主
+    /// </summary>
+    public class AppServiceHost
+    {
+        [XmlAttribute("name")]
+        public string Name { get; set; }
+    }
+
     [XmlType("dataSourceRef")]
     public class AppDataSourceRef
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using VALRELIO.Runtime.Common.Context;
-using VALRELIO.Runtime.Common.Helper;
 using VALRELIO.Runtime.Common.Logging.FileWriters;
 using VALRELIO.Runtime.Common.Logging.Filters;
 using VALRELIO.Runtime.Common.Logging.Helper;

@@ -94,7 +94,7 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
                     return Regex.IsMatch(inputValue, pattern, RegexOptions.IgnoreCase);
                 }
                 else if (condition.Contains("*") || condition.Contains("?"))
-                    return condition.Contains(inputValue);   
+                    return Regex.IsMatch(inputValue, "^" + condition.Replace("*", _pattern1).Replace("?", _pattern2) + "$");
                 // Plain conditions require an exact, case-sensitive match.
                 return condition == inputValue;
             }

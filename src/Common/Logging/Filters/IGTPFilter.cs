@@ -1,4 +1,3 @@
-using VALRELIO.Runtime.Common.Logging.Filters.Data;
 
 namespace VALRELIO.Runtime.Common.Logging.Filters
 {

@@ -1,0 +1,85 @@
+using System;
+using System.Threading;
+using VALRELIO.Runtime.Common.Cache;
+using Xunit;
+
+namespace VALRELIO.Runtime.Common.Tests
+{
+    public class CacheTests
+    {
+        public CacheTests()
+        {
+            AppSetup.Init();
+        }
+
+        [Serializable]
+        public class Order
+        {
+            public int Id;
+            public string Name;
+        }
+
+        [Fact]
+        public void MemoryCache_RoundTripAndMissingKey()
+        {
+            var cache = CacheFactory.GetInstance("orders");
+            cache.Set("a", new Order { Id = 1, Name = "first" });
+            Assert.Equal("first", ((Order)cache.Get("a")).Name);
+            Assert.True(cache.Contains("a"));
+            Assert.False(CacheFactory.GetInstance("other").Contains("a"));
+
+            cache.Remove("a");
+            Assert.Null(cache.TryGet("a"));
+            var ex = Assert.Throws<VALRELIOCacheException>(() => cache.Get("a"));
+            Assert.Equal("CACHE_000001$NOT_FOUND_CACHE_OBJECT", ex.FormattedErrorCode);
+            Assert.Equal("未能找到缓存对象[orders$$a]", ex.Message);
+            Assert.Throws<VALRELIOCacheException>(() => cache.Set("n", null));
+        }
+
+        [Fact]
+        public void NamedFileCache_RoundTripsThroughFiles()
+        {
+            var cache = CacheFactory.GetInstance("files");
+            cache.Set("order.1", new Order { Id = 7, Name = "stored" });
+            var order = (Order)cache.Get("order.1");
+            Assert.Equal(7, order.Id);
+            Assert.Equal("stored", order.Name);
+            cache.Remove("order.1");
+            Assert.Null(cache.TryGet("order.1"));
+        }
+
+        [Fact]
+        public void Expirations_DropEntries()
+        {
+            var memory = CacheFactory.GetInstance();
+            memory.Set("past", "v", DateTime.Now.AddSeconds(-1));
+            Assert.Null(memory.TryGet("past"));
+            memory.Set("sliding", "v", TimeSpan.FromMinutes(5));
+            Assert.Equal("v", memory.Get("sliding"));
+
+            var files = CacheFactory.GetInstance("files");
+            files.Set("soon", "v", DateTime.Now.AddMilliseconds(300));
+            Assert.Equal("v", files.Get("soon"));
+            Thread.Sleep(500);
+            Assert.Null(files.TryGet("soon"));
+        }
+
+        [Fact]
+        public void UpdateCallback_IsCalledWhenEntryExpires()
+        {
+            var cache = CacheFactory.GetInstance("callback");
+            string seenKey = null;
+            object seenValue = null;
+            ICache seenSource = null;
+            cache.Set("k", "value", new VALRELIOCacheItemPolicy
+            {
+                AbsoluteExpiration = DateTimeOffset.Now.AddMilliseconds(200),
+                UpdateCallback = (key, value, source) => { seenKey = key; seenValue = value; seenSource = source; }
+            });
+            Assert.True(AppSetup.WaitFor(() => seenKey != null, 60000));
+            Assert.Equal("callback$$k", seenKey);
+            Assert.Equal("value", seenValue);
+            Assert.Same(cache, seenSource);
+        }
+    }
+}
