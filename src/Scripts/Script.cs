@@ -458,11 +458,14 @@ namespace VALRELIO.Runtime.Scripts
             // threads from registering the same name.
             if (!_engines.ContainsKey(engineName))
             {
+                if (!allowCreate)
+                {
+                    return GetDefaultEngine();
+                }
                 lock (_engines.SyncRoot)
                 {
                     if (!_engines.ContainsKey(engineName))
                     {
-                        // A missing engine is always created here; allowCreate is not consulted.
                         IScriptEngine newEngine = _engineFactory.CreateEngine();
                         RegisterEngine(engineName, newEngine);
                         return newEngine;
@@ -564,6 +567,16 @@ namespace VALRELIO.Runtime.Scripts
                     (name, funcString, parameters) => manager.SetFunction(name, funcString, parameters),
                     section.ScriptFunctions);
 
+                // Assembly functions are registered after the configured ones.
+                foreach (ScriptAssembly assembly in section.ScriptAssemblies)
+                {
+                    LoadScriptFunctionFromAssembly(assembly);
+                }
+
+                // The default engine was made by Clear, before the globals existed; it gets them
+                // now, before an engine entry named "default" adds its own values.
+                manager.InitGlobalScope(manager.GetDefaultEngine());
+
                 // Named engines are created on demand, then given their own variables and
                 // functions.
                 foreach (AppScriptEngine engineElement in section.Engines)
@@ -582,13 +595,6 @@ namespace VALRELIO.Runtime.Scripts
                     InitScriptFunctions(
                         (name, funcString, parameters) => engine.SetFunction(name, funcString, parameters),
                         engineElement.ScriptFunctions);
-                }
-
-                // Assemblies are loaded last, so their functions are registered after the
-                // configured ones.
-                foreach (ScriptAssembly assembly in section.ScriptAssemblies)
-                {
-                    LoadScriptFunctionFromAssembly(assembly);
                 }
             }
             finally

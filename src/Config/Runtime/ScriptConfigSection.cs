@@ -15,6 +15,18 @@ namespace VALRELIO.Runtime.Config.Runtime
     public class ScriptConfigSection:VALRELIOConfigurationSection
     {
         /// <summary>
+        /// Every list is created up front, so a section that leaves one out holds an empty list.
+        /// </summary>
+        public ScriptConfigSection()
+        {
+            Variables = new KeyScriptVariableCollection();
+            ClrFunctions = new KeyScriptClrFunctionCollection();
+            ScriptFunctions = new KeyScriptScriptFunctionCollection();
+            Engines = new KeyScriptEngineCollection();
+            ScriptAssemblies = new List<ScriptAssembly>();
+        }
+
+        /// <summary>
         /// Variables and script functions replace any local entry with the same name; the remove
         /// comes first because Add throws on a duplicate key.
         /// </summary>
@@ -76,6 +88,13 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// </summary>
     public class AppScriptEngine
     {
+        public AppScriptEngine()
+        {
+            Variables = new KeyScriptVariableCollection();
+            ClrFunctions = new KeyScriptClrFunctionCollection();
+            ScriptFunctions = new KeyScriptScriptFunctionCollection();
+        }
+
         /// <summary>
         /// 引擎名称
         /// </summary>
@@ -109,6 +128,11 @@ namespace VALRELIO.Runtime.Config.Runtime
     [XmlType("scriptFunction")]
     public class AppScriptFunction
     {
+        public AppScriptFunction()
+        {
+            Arguments = new List<string>();
+        }
+
         /// <summary>
         /// 脚本函数名称
         /// </summary>

@@ -110,7 +110,7 @@ namespace VALRELIO.Runtime.Scripts.Engine
                 generator.Emit(OpCodes.Stloc_0);//初始化局部变量 index:0 hostObject
                 generator.Emit(OpCodes.Ldarg_2);//从堆中载入参数 index:2   prop
                 generator.Emit(OpCodes.Ldloc_0);//从堆中载入局部变量 index:0 hostObject
-                generator.Emit(OpCodes.Call, getMethod);// 调用属性Get方法
+                generator.Emit(OpCodes.Callvirt, getMethod);// 调用属性Get方法
                 generator.Emit(OpCodes.Stloc_1);//初始化局部变量 index:1
 
                 generator.Emit(OpCodes.Ldarg_0);//载入参数 index:0
