@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Threading;
 using VALRELIO.Runtime.Common.Cache;
 using VALRELIO.Runtime.Config;
 using VALRELIO.Runtime.Ioc;
@@ -89,7 +90,10 @@ namespace VALRELIO.Runtime.Common.Tests
             var dictionary = new WeakReferenceDictionary();
             var kept = new object();
             dictionary.Add("kept", kept);
-            AddGarbage(dictionary);
+            // Made on a thread that ends, so no stack slot of this one still points at it.
+            var maker = new Thread(() => dictionary["gone"] = new byte[1024]);
+            maker.Start();
+            maker.Join();
             GC.Collect();
             GC.WaitForPendingFinalizers();
             GC.Collect();
@@ -97,14 +101,6 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Null(dictionary["gone"]);
             Assert.Null(dictionary["never"]);
             GC.KeepAlive(kept);
-        }
-
-        private static void AddGarbage(WeakReferenceDictionary dictionary)
-        {
-            for (var i = 0; i < 1; i++)
-            {
-                dictionary["gone"] = new byte[1024];
-            }
         }
 
         [Fact]
