@@ -88,27 +88,11 @@ namespace VALRELIO.Runtime.Validation
         }
 
         /// <summary>
-        /// 加入多条校验结果
-        /// </summary>
-        public void AddAllResults(IEnumerable<ValidationResult> results)
-        {
-            _results.AddRange(results);
-        }
-
-        /// <summary>
         /// 是否校验通过：没有错误类型的结果
         /// </summary>
         public bool IsValid
         {
             get { return !_results.Any(r => r.ResultType == ResultType.Error); }
-        }
-
-        /// <summary>
-        /// 结果数目
-        /// </summary>
-        public int Count
-        {
-            get { return _results.Count; }
         }
 
         public IEnumerator<ValidationResult> GetEnumerator()
