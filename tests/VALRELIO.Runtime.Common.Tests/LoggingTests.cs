@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using VALRELIO.Runtime.Common.Context;
 using VALRELIO.Runtime.Common.Logging;
 using VALRELIO.Runtime.Common.Logging.Filters;
@@ -30,9 +31,9 @@ namespace VALRELIO.Runtime.Common.Tests
             AppSetup.Init();
         }
 
-        private static string DailyFile(DateTime now)
+        private static string DailyFile(DateTime now, string category = "trace")
         {
-            return Path.Combine(VALRELIOLogManager.BaseLogPath, now.Year.ToString(), now.Month.ToString(), "trace_" + now.Day + ".log");
+            return Path.Combine(VALRELIOLogManager.BaseLogPath, now.Year.ToString(), now.Month.ToString(), category + "_" + now.Day + ".log");
         }
 
         private static string WrittenAfter(string marker)
@@ -85,14 +86,13 @@ namespace VALRELIO.Runtime.Common.Tests
         }
 
         [Fact]
-        public void BeginEndGroupAndExceptionLog_AreWritten()
+        public void BeginEndGroup_AreWritten()
         {
             var log = VALRELIOLogManager.GetLogger("Demo.Group");
             var id = Guid.NewGuid().ToString("N");
             var group = log.BeginWriteTraceLog(LogLevel.Info, "begin-" + id);
             Assert.NotEqual(long.MinValue, group);
             log.EndWriteTraceLog(group, LogLevel.Info, m => m("end-{0}", id));
-            log.WriteExceptionLog(new InvalidOperationException("boom-" + id), "failed");
             Assert.Equal(long.MinValue, log.BeginWriteTraceLog(LogLevel.Debug, "below level"));
             Assert.True(log.EnableWriteTraceLog(LogLevel.Info));
             Assert.False(log.EnableWriteTraceLog(LogLevel.Debug));
@@ -100,7 +100,37 @@ namespace VALRELIO.Runtime.Common.Tests
             var content = WrittenAfter("m3-" + id);
             Assert.Contains("begin-" + id, content);
             Assert.Contains("end-" + id, content);
-            Assert.Contains("boom-" + id, content);
+        }
+
+        [Fact]
+        public void SystemAndExceptionWrites_GoToTheirOwnCategories()
+        {
+            var log = VALRELIOLogManager.GetLogger("Demo.Own");
+            var id = Guid.NewGuid().ToString("N");
+            log.WriteSystemLog(LogLevel.Debug, "below-" + id);
+            log.WriteSystemLog(LogLevel.Info, m => m("system-{0}", id));
+            log.WriteExceptionLog(new ArgumentException("excluded-" + id));
+            DataContextManager.CreateNewEmptyRequestContext(5);
+            DataContextManager.SessionContext = new SessionContext("42", 2052, "k");
+            try
+            {
+                log.WriteExceptionLog(new InvalidOperationException("boom-" + id), "failed");
+            }
+            finally
+            {
+                DataContextManager.RequestContext = null;
+                DataContextManager.SessionContext = null;
+            }
+
+            var system = DailyFile(DateTime.Now, "system");
+            var exception = DailyFile(DateTime.Now, "exception");
+            Assert.True(AppSetup.WaitFor(() => File.Exists(system) && AppSetup.ReadShared(system).Contains("system-" + id)));
+            Assert.True(AppSetup.WaitFor(() => File.Exists(exception) && AppSetup.ReadShared(exception).Contains("boom-" + id)));
+            Assert.DoesNotContain("below-" + id, AppSetup.ReadShared(system));
+            var exceptions = AppSetup.ReadShared(exception);
+            Assert.Contains("\"5\",\"42\",\"System.InvalidOperationException\"", exceptions.Split('\n').Single(line => line.Contains("boom-" + id)));
+            Assert.DoesNotContain("excluded-" + id, exceptions);
+            Assert.DoesNotContain("boom-" + id, WrittenAfter("m4-" + id));
         }
 
         [Fact]

@@ -10,8 +10,8 @@ using VALRELIO.Runtime.Config.Runtime;
 namespace VALRELIO.Runtime.Common.Logging.Factory
 {
     /// <summary>
-    /// Logger bound to one module name. All writes go through the trace category; failures are
-    /// swallowed so logging never throws to the caller.
+    /// Logger bound to one module name. Exception, system and trace writes each go through their
+    /// own category; failures are swallowed so logging never throws to the caller.
     /// </summary>
     internal class VALRELIOLog : IGTPLog, IFilterableVALRELIOLog
     {
@@ -150,25 +150,49 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         }
 
         /// <summary>
-        /// Exceptions are written as Error-level trace entries, with the message followed by the
-        /// full exception text.
+        /// The exception category's filters form an exclude list, so a record is written when they
+        /// do not match the exception's type.
         /// </summary>
         private void InnerWriteExceptionLog(Exception exception, object message)
         {
-            this.WriteTraceLog(LogLevel.Error, (m) =>
+            try
             {
-                m(Convert.ToString(message) + System.Environment.NewLine + exception.ToString());
-            });
+                if (!EnabledLog("exception", exception.GetType()))
+                {
+                    VALRELIOLogManager.PushLog(new ExceptionLogRecord(exception, message, this.GetCurrentModuleName()));
+                }
+            }
+            catch
+            {
+            }
         }
 
         public void WriteSystemLog(LogLevel logLevel, string message)
         {
-            this.WriteTraceLog(logLevel, message);
+            try
+            {
+                if (EnabledLog("system", VALRELIOLogManager.LogConfig.Logs.System, logLevel))
+                {
+                    VALRELIOLogManager.PushLog(new SystemLogRecord(message, logLevel, this.GetCurrentModuleName()));
+                }
+            }
+            catch
+            {
+            }
         }
 
         public void WriteSystemLog(LogLevel logLevel, Action<FormatMessageHandler> callback)
         {
-            this.WriteTraceLog(logLevel, callback);
+            try
+            {
+                if (EnabledLog("system", VALRELIOLogManager.LogConfig.Logs.System, logLevel))
+                {
+                    VALRELIOLogManager.PushLog(new SystemLogRecord(new FormatMessageCallbackFormattedMessage(callback), logLevel, this.GetCurrentModuleName()));
+                }
+            }
+            catch
+            {
+            }
         }
 
         public void WriteTraceLog(LogLevel logLevel, Action<FormatMessageHandler> callback)

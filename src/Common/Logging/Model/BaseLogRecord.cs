@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using VALRELIO.Runtime.Common.Context;
 
 namespace VALRELIO.Runtime.Common.Logging.Model
 {
@@ -126,11 +127,9 @@ namespace VALRELIO.Runtime.Common.Logging.Model
 
         public ExceptionLogRecord(Exception exception, object message, string moduleName)
         {
-            // These assignments copy the properties onto themselves, so RequestID stays 0 and
-            // UserID stays null.
-            this.RequestID = this.RequestID;
+            this.RequestID = DataContextManager.RequestContext != null ? DataContextManager.RequestContext.RequestId : 0;
             this.ExceptionType = exception.GetType().FullName;
-            this.UserID = UserID;
+            this.UserID = DataContextManager.SessionContext != null ? DataContextManager.SessionContext.UserID : null;
             this.CreateTime = VALRELIOLogManager.CurrentDateTime;
             var messageBuilder = new StringBuilder(exception.Message);
             
