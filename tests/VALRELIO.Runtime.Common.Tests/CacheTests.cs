@@ -49,19 +49,26 @@ namespace VALRELIO.Runtime.Common.Tests
         }
 
         [Fact]
-        public void Expirations_DropEntries()
+        public void Expirations_DropEntriesAtTheirTime()
         {
             var memory = CacheFactory.GetInstance();
             memory.Set("past", "v", DateTime.Now.AddSeconds(-1));
             Assert.Null(memory.TryGet("past"));
-            memory.Set("sliding", "v", TimeSpan.FromMinutes(5));
-            Assert.Equal("v", memory.Get("sliding"));
+            memory.Set("seconds", "v", 2);
 
             var files = CacheFactory.GetInstance("files");
-            files.Set("soon", "v", DateTime.Now.AddMilliseconds(300));
-            Assert.Equal("v", files.Get("soon"));
-            Thread.Sleep(500);
-            Assert.Null(files.TryGet("soon"));
+            files.Set("span", "v", TimeSpan.FromSeconds(2));
+            files.Set("again", "old", DateTime.Now.AddSeconds(1));
+            files.Set("again", "new");
+
+            // A sliding expiration would move on with this read, more than a second in.
+            Thread.Sleep(1200);
+            Assert.Equal("v", memory.Get("seconds"));
+            Assert.Equal("v", files.Get("span"));
+            Thread.Sleep(1200);
+            Assert.Null(memory.TryGet("seconds"));
+            Assert.Null(files.TryGet("span"));
+            Assert.Equal("new", files.Get("again"));
         }
 
         [Fact]
@@ -70,16 +77,16 @@ namespace VALRELIO.Runtime.Common.Tests
             var cache = CacheFactory.GetInstance("callback");
             string seenKey = null;
             object seenValue = null;
-            ICache seenSource = null;
+            object readBack = null;
             cache.Set("k", "value", new VALRELIOCacheItemPolicy
             {
                 AbsoluteExpiration = DateTimeOffset.Now.AddMilliseconds(200),
-                UpdateCallback = (key, value, source) => { seenKey = key; seenValue = value; seenSource = source; }
+                UpdateCallback = (key, value, source) => { seenValue = value; readBack = source.TryGet(key); seenKey = key; }
             });
             Assert.True(AppSetup.WaitFor(() => seenKey != null, 60000));
-            Assert.Equal("callback$$k", seenKey);
+            Assert.Equal("k", seenKey);
             Assert.Equal("value", seenValue);
-            Assert.Same(cache, seenSource);
+            Assert.Equal("value", readBack);
         }
     }
 }

@@ -44,14 +44,14 @@ namespace VALRELIO.Runtime.Common.Cache
         {
             key = JoinKey(key);
             CheckNullValue(key, value);
-            _cache.Set(key, value, new CacheItemPolicy() { SlidingExpiration = TimeSpan.FromSeconds((double)absoluteExpiration) });
+            _cache.Set(key, value, DateTimeOffset.Now.AddSeconds(absoluteExpiration));
         }
 
         public void Set(string key, object value, TimeSpan expiryTimeSpan)
         {
             key = JoinKey(key);
             CheckNullValue(key, value);
-            _cache.Set(key, value, new CacheItemPolicy() { SlidingExpiration = expiryTimeSpan });
+            _cache.Set(key, value, DateTimeOffset.Now.Add(expiryTimeSpan));
         }
 
         public void Set(string key, object value, DateTime expiryDate)
@@ -72,7 +72,7 @@ namespace VALRELIO.Runtime.Common.Cache
             {
                 item.UpdateCallback = (args) =>
                 {
-                    policy.UpdateCallback(args.Key, args.Source.Get(args.Key), this);
+                    policy.UpdateCallback(args.Key.Substring(JoinKey("").Length), args.Source.Get(args.Key), this);
                 };
             }
             _cache.Set(key, value, item);

@@ -182,8 +182,8 @@ namespace VALRELIO.Runtime.Common.Cache
                 FileModel.CreateTime = DateTime.Now;
                 FileModel.ExpirationTime = absoluteExpiration;
                 FileModel.FilePath = filePath;
-                if (!currentcahce.Contains(key))
-                    currentcahce.Add(key, FileModel);
+                currentcahce.Remove(key);
+                currentcahce.Add(key, FileModel);
                 SerializeHelper.SerializeToBinary(value, filePath);
             }
         }
