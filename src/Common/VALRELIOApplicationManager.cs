@@ -1,5 +1,6 @@
 using System;
 using VALRELIO.Runtime.Config;
+using VALRELIO.Runtime.Config.Runtime;
 using VALRELIO.Runtime.Common.Logging;
 using VALRELIO.Runtime.Resources;
 using System.Web;
@@ -37,13 +38,14 @@ namespace VALRELIO.Runtime.Common
 
             VALRELIOConfigurationManager.LoadConfig();
 
+            DateTimeUtils.SetFirstWeekDay((DayOfWeek)VALRELIOConfigurationManager.GetSection<SystemConfigSection>().FirstWeekDayOffset);
 
             string resoucePath = null;
             // Outside a web host, resources come from a "web" folder under the application
             // directory; inside one, from the site's bin folder.
             if (!IsWebHost)
             {
-                resoucePath = Path.Combine(VALRELIOConfigurationManager.AppDirectory, "web");
+                resoucePath = Path.Combine(VALRELIOConfigurationManager.AppDirectory ?? System.AppDomain.CurrentDomain.BaseDirectory, "web");
             }
             else
             {

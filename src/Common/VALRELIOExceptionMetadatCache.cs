@@ -24,8 +24,10 @@ namespace VALRELIO.Runtime.Common
 		/// <returns></returns>
 		public static String GetMessage(string key, CultureInfo cultureInfo)
 		{
-			// Init must be called first; with no action set, the call throws a
-			// NullReferenceException. Lookups and filling of the cache are left to the action.
+			// With no action set by Init there is no message. Lookups and filling of the cache are
+			// left to the action.
+			if (_action == null)
+				return null;
 			return _action(key, cultureInfo, _metadtaCache );
 		}
 

@@ -275,6 +275,12 @@ namespace VALRELIO.Runtime.Config
 
         public static void LoadConfig()
         {
+            // As in Initialize, a missing biz.config that is ignored leaves nothing to load.
+            if (BizConfigFile == null)
+            {
+                return;
+            }
+
             VALRELIOConfiguration config = Config.VALRELIOConfiguration.Instance;
 
             config.InitConfiguration(BizConfigFile);

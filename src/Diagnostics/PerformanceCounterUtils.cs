@@ -22,10 +22,14 @@ namespace VALRELIO.Runtime.Diagnostics
 	    private static PerformanceCounterScope _scope;
 
 		/// <summary>
-		/// Native high-resolution tick counter; returns false on failure.
+		/// High-resolution tick counter, read through Stopwatch, which uses the same counter on
+		/// Windows.
 		/// </summary>
-		[DllImport("kernel32.dll", SetLastError = true) ]
-		public static extern bool QueryPerformanceCounter(out Int64 time);
+		public static bool QueryPerformanceCounter(out Int64 time)
+		{
+			time = Stopwatch.GetTimestamp();
+			return true;
+		}
         
         public static PerformanceCounterScope Scope
         {

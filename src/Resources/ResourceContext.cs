@@ -71,11 +71,11 @@ namespace VALRELIO.Runtime.Resources
             string filename = string.Empty;
             var culture = this.Culture;
 
-            if (!string.IsNullOrEmpty(_assembly) && _culture != null)
+            if (!string.IsNullOrEmpty(_assembly) && !string.IsNullOrEmpty(culture.Name))
                 filename = string.Format("{0}.{1}.{2}.resx", _assembly, _resouceName, culture.Name);
             else if (!string.IsNullOrEmpty(_assembly))
                 filename = string.Format("{0}.{1}.resx", _assembly, _resouceName);
-            else if (_culture != null)
+            else if (!string.IsNullOrEmpty(culture.Name))
                 filename = string.Format("{0}.{1}.resx", _resouceName, culture.Name);
             else
                 filename = _resouceName + ".resx";

@@ -573,9 +573,12 @@ namespace VALRELIO.Runtime.Scripts
                     LoadScriptFunctionFromAssembly(assembly);
                 }
 
-                // The default engine was made by Clear, before the globals existed; it gets them
-                // now, before an engine entry named "default" adds its own values.
-                manager.InitGlobalScope(manager.GetDefaultEngine());
+                // The default engine was made by Clear and others by the assembly scan, before every
+                // global existed; each gets them now, before its engine entry adds its own values.
+                foreach (IScriptEngine registered in manager._engines.Values)
+                {
+                    manager.InitGlobalScope(registered);
+                }
 
                 // Named engines are created on demand, then given their own variables and
                 // functions.

@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
+using VALRELIO.Runtime.Common.Cache;
 using VALRELIO.Runtime.Config;
 using VALRELIO.Runtime.Config.Runtime;
 using VALRELIO.Runtime.Diagnostics;
@@ -96,6 +98,38 @@ namespace VALRELIO.Runtime.Common.Tests
             var path = VALRELIOConfigurationManager.GetAppDataStorageFullPath("data", "cache");
             Assert.True(Directory.Exists(path));
             Assert.Equal(Path.Combine(VALRELIOConfigurationManager.AppDirectory, "data", "cache"), path);
+        }
+
+        /// <summary>Runs in a domain whose folder has no Biz at or above it.</summary>
+        private static void StartWithoutBizConfig()
+        {
+            VALRELIOApplicationManager.IgnoreBizConfigNotExistError = true;
+            VALRELIOApplicationManager.Initialize();
+            var cache = CacheFactory.GetInstance();
+            cache.Set("k", "v");
+            AppDomain.CurrentDomain.SetData("cached", cache.Get("k"));
+        }
+
+        [Fact]
+        public void Initialize_WithoutBizConfig_CompletesWhenTheErrorIsIgnored()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "nobiz-" + Guid.NewGuid().ToString("N"));
+            var bin = Directory.CreateDirectory(Path.Combine(folder, "bin")).FullName;
+            foreach (var dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+            {
+                File.Copy(dll, Path.Combine(bin, Path.GetFileName(dll)));
+            }
+            var domain = AppDomain.CreateDomain("nobiz", null, new AppDomainSetup { ApplicationBase = folder, PrivateBinPath = "bin" });
+            try
+            {
+                domain.DoCallBack(StartWithoutBizConfig);
+                Assert.Equal("v", domain.GetData("cached"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(folder, true);
+            }
         }
     }
 }

@@ -54,6 +54,9 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Null(application.GetValue(new[] { "missing", "name" }));
             Assert.IsType<DataContextDictionary>(application.Remove("user"));
             Assert.False(application.Contains("user"));
+            application.SetValue(new[] { "order", "id" }, 1);
+            var applicationCopy = Assert.IsType<ApplicationContext>(application.Clone());
+            Assert.Equal(1, applicationCopy["order", "id"]);
 
             var request = DataContextManager.CreateNewEmptyRequestContext(5);
             request.SetValue(new[] { "order", "id" }, 1);

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading;
 using VALRELIO.Runtime.Diagnostics;
 using Xunit;
 
@@ -63,6 +64,19 @@ namespace VALRELIO.Runtime.Common.Tests
             finally
             {
                 PerformanceCounterUtils.Scope = PerformanceCounterScope.Default;
+            }
+        }
+
+        [Fact]
+        public void CountedCall_RecordsItsDuration()
+        {
+            using (var counters = new MethodCallPerformanceCounters("On"))
+            {
+                counters.InvokeAndModifyPerformanceCount(() => Thread.Sleep(20));
+            }
+            using (var reader = new PerformanceCounter(Category, "Call Duration", "On", true))
+            {
+                Assert.True(reader.RawValue > 0);
             }
         }
 

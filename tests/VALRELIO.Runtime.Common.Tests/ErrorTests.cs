@@ -25,6 +25,13 @@ namespace VALRELIO.Runtime.Common.Tests
         }
 
         [Fact]
+        public void Message_WithoutMetadataAction_FallsBackToTheCode()
+        {
+            VALRELIOExceptionMetadatCache.Init(null);
+            Assert.Equal("BAT_000003$BATCH_FAILED", new VALRELIOBatchException(null, "BAT", "000003$BATCH_FAILED", new object[] { "orders" }).Message);
+        }
+
+        [Fact]
         public void MetadataCache_SuppliesMessagesBeforeResources()
         {
             VALRELIOExceptionMetadatCache.Init((key, culture, cache) =>

@@ -37,6 +37,21 @@ namespace VALRELIO.Runtime.Common.Tests
         }
 
         [Fact]
+        public void InvariantCulture_ReadsTheNeutralFile()
+        {
+            var file = Path.Combine(AppSetup.AppDirectory, "web", "Resource", "User", "Neutral.resx");
+            File.WriteAllText(file, File.ReadAllText(Path.Combine(AppSetup.AppDirectory, "web", "Resource", "User", "Demo.zh-CN.resx")).Replace("用户标题", "neutral"));
+            try
+            {
+                Assert.Equal("neutral", ResourceBundleManager.GetString("Neutral|Title", CultureInfo.InvariantCulture));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void ChangedResxFile_IsReadAgain()
         {
             var file = Path.Combine(AppSetup.AppDirectory, "web", "Resource", "User", "Changing.zh-CN.resx");

@@ -8,6 +8,17 @@ using Xunit;
 
 namespace VALRELIO.Runtime.Common.Tests
 {
+    /// <summary>Scanned before the global ScriptHelpers, so its engine exists before their functions.</summary>
+    [ScriptFunctions("shipping")]
+    public static class ShippingHelpers
+    {
+        [Script("parcels")]
+        public static double Parcels(double weight)
+        {
+            return Math.Ceiling(weight / 10);
+        }
+    }
+
     /// <summary>CLR functions named by the script section and by [Script] attributes.</summary>
     [ScriptFunctions]
     public static class ScriptHelpers
@@ -132,6 +143,10 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Equal(0.5, pricing.Run(null, "rate"));
             Assert.Equal(9.0, pricing.Run(null, "net(10)"));
             Assert.True(_manager.ContainsEngine("pricing"));
+
+            var shipping = _manager.GetScriptEngine("shipping");
+            Assert.Equal(3.0, shipping.Run(null, "parcels(25)"));
+            Assert.Equal("hi ann", shipping.Run(null, "greet('ann')"));
         }
 
         [Fact]

@@ -20,18 +20,19 @@ namespace VALRELIO.Runtime.Common.Tests
         [Fact]
         public void DateTimeUtils_FirstDayOffsetsAndTimeZones()
         {
+            // The configured firstWeekDayOffset, 1, makes Monday the first day.
+            Assert.Equal(6, DateTimeUtils.GetAppFirstDayOffset(new DateTime(2026, 12, 13)));
+            Assert.Equal(0, DateTimeUtils.GetAppFirstDayOffset(new DateTime(2026, 12, 14)));
+            Assert.Equal(DayOfWeek.Monday, DateTimeUtils.GetAppFirstDayOfWeek().DayOfWeek);
             try
             {
-                DateTimeUtils.SetFirstWeekDay(DayOfWeek.Monday);
-                Assert.Equal(6, DateTimeUtils.GetAppFirstDayOffset(new DateTime(2026, 12, 13)));
-                Assert.Equal(0, DateTimeUtils.GetAppFirstDayOffset(new DateTime(2026, 12, 14)));
-                Assert.Equal(DayOfWeek.Monday, DateTimeUtils.GetAppFirstDayOfWeek().DayOfWeek);
+                DateTimeUtils.SetFirstWeekDay(DayOfWeek.Sunday);
+                Assert.Equal(DayOfWeek.Sunday, DateTimeUtils.GetAppFirstDayOfWeek().DayOfWeek);
             }
             finally
             {
-                DateTimeUtils.SetFirstWeekDay(DayOfWeek.Sunday);
+                DateTimeUtils.SetFirstWeekDay(DayOfWeek.Monday);
             }
-            Assert.Equal(DayOfWeek.Sunday, DateTimeUtils.GetAppFirstDayOfWeek().DayOfWeek);
 
             var offset = new DateTimeOffset(2026, 1, 1, 8, 0, 0, TimeSpan.FromHours(8));
             Assert.Equal(new DateTime(2026, 1, 1, 0, 0, 0), DateTimeUtils.ConvertToUtcTime(offset).DateTime);
