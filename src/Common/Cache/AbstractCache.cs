@@ -63,6 +63,7 @@ namespace VALRELIO.Runtime.Common.Cache
 
         public void Set(string key, object value, VALRELIOCacheItemPolicy policy)
         {
+            string callerKey = key;
             key = JoinKey(key);
 
             CacheItemPolicy item = new CacheItemPolicy();
@@ -72,7 +73,7 @@ namespace VALRELIO.Runtime.Common.Cache
             {
                 item.UpdateCallback = (args) =>
                 {
-                    policy.UpdateCallback(args.Key.Substring(JoinKey("").Length), args.Source.Get(args.Key), this);
+                    policy.UpdateCallback(callerKey, args.Source.Get(args.Key), this);
                 };
             }
             _cache.Set(key, value, item);

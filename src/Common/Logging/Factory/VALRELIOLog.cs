@@ -159,7 +159,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
             {
                 if (!EnabledLog("exception", exception.GetType()))
                 {
-                    VALRELIOLogManager.PushLog(new ExceptionLogRecord(exception, message, this.GetCurrentModuleName()));
+                    VALRELIOLogManager.PushLog(new ExceptionLogRecord(exception, message, this.RequestID, this.UserID, this.GetCurrentModuleName()));
                 }
             }
             catch

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using VALRELIO.Runtime.Common.Context;
 
 namespace VALRELIO.Runtime.Common.Logging.Model
 {
@@ -125,11 +124,11 @@ namespace VALRELIO.Runtime.Common.Logging.Model
 
         public long RequestID { get; set; }
 
-        public ExceptionLogRecord(Exception exception, object message, string moduleName)
+        public ExceptionLogRecord(Exception exception, object message, long requestId, string userId, string moduleName)
         {
-            this.RequestID = DataContextManager.RequestContext != null ? DataContextManager.RequestContext.RequestId : 0;
+            this.RequestID = requestId;
             this.ExceptionType = exception.GetType().FullName;
-            this.UserID = DataContextManager.SessionContext != null ? DataContextManager.SessionContext.UserID : null;
+            this.UserID = userId;
             this.CreateTime = VALRELIOLogManager.CurrentDateTime;
             var messageBuilder = new StringBuilder(exception.Message);
             
