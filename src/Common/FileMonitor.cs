@@ -258,12 +258,8 @@ namespace VALRELIO.Runtime.Common
             try
             {
                 FileInfo file = new FileInfo(filePath);
-                // A file that no longer exists cannot be removed here; it leaves the map only
-                // through the delete handling in the timer.
-                if (file.Exists)
-                {
-                    this.files.Remove(file.FullName);
-                }
+                // Removed whether or not the file still exists, so no later event reports it.
+                this.files.Remove(file.FullName);
             }
             finally
             {

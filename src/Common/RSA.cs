@@ -17,7 +17,7 @@ namespace VALRELIO.Runtime.Common
         public const ushort ALGORITHM_3DES = 1;
 
         // RSA GENERATE KEY
-        public static void GenerateKeys(ref string publicKeyXml, ref string privateKeyXml, int keySize = 1024)
+        public static void GenerateKeys(ref string publicKeyXml, ref string privateKeyXml, int keySize = 2048)
         {
             // The ref parameters are passed through as ref, so the generated key XML reaches the
             // caller's variables.

@@ -56,11 +56,10 @@ namespace VALRELIO.Runtime.Common
         /// <returns>运行期所解析出的类型</returns>
         public static Type ResolveRuntimeType(string qualifiedTypeName, Type defaultType)
         {
-            // A null or empty name returns null, not defaultType; defaultType applies only when a
-            // non-empty name fails to resolve.
+            // A null or empty name resolves to nothing, so defaultType is returned for it too.
             if (string.IsNullOrEmpty(qualifiedTypeName))
             {
-                return null;
+                return defaultType;
             }
 
             Type type = ResolveRuntimeType(qualifiedTypeName, false) ?? defaultType;

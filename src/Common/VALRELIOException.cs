@@ -44,12 +44,12 @@ namespace VALRELIO.Runtime.Common
 
                 int end = str.IndexOf("$");
 
-                if (end > 0)
+                int result;
+                if (end > 0 && int.TryParse(str.Substring(0, end), out result))
                 {
-                    return int.Parse(str.Substring(0, end));
+                    return result;
                 }
 
-                int result;
                 if (int.TryParse(str, out result))
                 {
                     return result;
@@ -266,7 +266,8 @@ namespace VALRELIO.Runtime.Common
 
         protected override string ErrorCodePrefix
         {
-            get { return PREFIX; }
+            // A prefix given to the constructor wins over the fixed one.
+            get { return (string)this.Data["Prefix"] ?? PREFIX; }
         }
     }
 }

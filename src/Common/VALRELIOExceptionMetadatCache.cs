@@ -10,10 +10,10 @@ namespace VALRELIO.Runtime.Common
 	 public class VALRELIOExceptionMetadatCache
 	{
 		/// <summary>
-		/// A static, unsynchronized dictionary shared by all threads. AddMetadata overwrites an
+		/// A static dictionary shared by all threads, so a concurrent one. AddMetadata overwrites an
 		/// existing key.
 		/// </summary>
-		private static IDictionary<string, String> _metadtaCache = new Dictionary<string, string>();
+		private static IDictionary<string, String> _metadtaCache = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
         private static ExceptionResourceIdAction _action = null;
 
 		/// <summary>

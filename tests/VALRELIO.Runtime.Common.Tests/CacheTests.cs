@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Caching;
 using System.Threading;
 using VALRELIO.Runtime.Common.Cache;
 using Xunit;
@@ -46,6 +47,11 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Equal("stored", order.Name);
             cache.Remove("order.1");
             Assert.Null(cache.TryGet("order.1"));
+
+            var raw = FileCache.Default;
+            raw.Set("kept", "old", ObjectCache.InfiniteAbsoluteExpiration);
+            Assert.Equal("old", raw.AddOrGetExisting(new CacheItem("kept", "new"), new CacheItemPolicy()).Value);
+            Assert.Equal("old", raw.AddOrGetExisting("kept", "new", new CacheItemPolicy()));
         }
 
         [Fact]
@@ -60,15 +66,21 @@ namespace VALRELIO.Runtime.Common.Tests
             files.Set("span", "v", TimeSpan.FromSeconds(2));
             files.Set("again", "old", DateTime.Now.AddSeconds(1));
             files.Set("again", "new");
+            files.Set("sliding", "v", new VALRELIOCacheItemPolicy { SlidingExpiration = TimeSpan.FromSeconds(2) });
 
             // A sliding expiration would move on with this read, more than a second in.
             Thread.Sleep(1200);
             Assert.Equal("v", memory.Get("seconds"));
             Assert.Equal("v", files.Get("span"));
+            Assert.Equal("v", files.Get("sliding"));
             Thread.Sleep(1200);
             Assert.Null(memory.TryGet("seconds"));
             Assert.Null(files.TryGet("span"));
             Assert.Equal("new", files.Get("again"));
+            // Each read moved the sliding entry on; two seconds after the last one it is gone.
+            Assert.Equal("v", files.Get("sliding"));
+            Thread.Sleep(2200);
+            Assert.Null(files.TryGet("sliding"));
         }
 
         [Fact]

@@ -11,6 +11,7 @@ namespace VALRELIO.Runtime.Common.Tests
         {
             string publicKey = null, privateKey = null;
             CryptoRSA.GenerateKeys(ref publicKey, ref privateKey);
+            Assert.Equal(2048, CryptoRSA.XmlToRSAProvider(publicKey).KeySize);
             var text = new string('长', 500) + " long text";
 
             var cipher = CryptoRSA.RSAEncryptLongString2(text, publicKey);

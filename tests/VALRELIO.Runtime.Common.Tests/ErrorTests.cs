@@ -22,6 +22,7 @@ namespace VALRELIO.Runtime.Common.Tests
             var unknown = new VALRELIOCommonException("APP", "000009$NO_TEXT");
             Assert.Equal("APP_000009$NO_TEXT", unknown.Message);
             Assert.Equal("COM_000009$NO_TEXT", new VALRELIOCommonException("000009$NO_TEXT").FormattedErrorCode);
+            Assert.Equal("OPS_000007$DOWN", new VALRELIORuntimeException(null, "OPS", "000007$DOWN", null).FormattedErrorCode);
         }
 
         [Fact]

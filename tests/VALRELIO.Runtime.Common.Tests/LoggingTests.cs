@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using VALRELIO.Runtime.Common.Context;
 using VALRELIO.Runtime.Common.Logging;
+using VALRELIO.Runtime.Common.Logging.FileWriters;
 using VALRELIO.Runtime.Common.Logging.Filters;
+using VALRELIO.Runtime.Common.Logging.Model;
 using Xunit;
 
 namespace VALRELIO.Runtime.Common.Tests
@@ -21,6 +23,15 @@ namespace VALRELIO.Runtime.Common.Tests
         public bool EnableLog(FilterContext context)
         {
             return context.ModuleName != _module;
+        }
+    }
+
+    /// <summary>An output named by type in log.config whose writes always fail.</summary>
+    public class FailingWriter : ILogWriter
+    {
+        public void WriteFile(BaseLogRecord log)
+        {
+            throw new IOException("disk full");
         }
     }
 
@@ -110,6 +121,7 @@ namespace VALRELIO.Runtime.Common.Tests
             log.WriteSystemLog(LogLevel.Debug, "below-" + id);
             log.WriteSystemLog(LogLevel.Info, m => m("system-{0}", id));
             log.WriteExceptionLog(new ArgumentException("excluded-" + id));
+            log.WriteExceptionLog(new System.Reflection.ReflectionTypeLoadException(new Type[2], new Exception[] { null, new IOException("loader-" + id) }));
             DataContextManager.CreateNewEmptyRequestContext(5);
             DataContextManager.SessionContext = new SessionContext("42", 2052, "k");
             try
@@ -130,6 +142,7 @@ namespace VALRELIO.Runtime.Common.Tests
             var exceptions = AppSetup.ReadShared(exception);
             Assert.Contains("\"5\",\"42\",\"System.InvalidOperationException\"", exceptions.Split('\n').Single(line => line.Contains("boom-" + id)));
             Assert.DoesNotContain("excluded-" + id, exceptions);
+            Assert.Contains("loader-" + id, exceptions);
             Assert.DoesNotContain("boom-" + id, WrittenAfter("m4-" + id));
         }
 

@@ -46,6 +46,7 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Equal("VALRELIO.Runtime.Common.Cache.FileCacheAdapter, VALRELIO.Runtime.Common", name);
             Assert.Equal(typeof(FileCacheAdapter), RuntimeResolver.ResolveRuntimeType(name, (Type)null));
             Assert.Equal(typeof(string), RuntimeResolver.ResolveRuntimeType("No.Such.Type, Nowhere", typeof(string)));
+            Assert.Equal(typeof(string), RuntimeResolver.ResolveRuntimeType("", typeof(string)));
 
             var adapters = RuntimeResolver.ResolveRuntimeTypes(typeof(CacheAdapter).Assembly,
                 RuntimeResolver.Predicate.IsSubClassOf(typeof(CacheAdapter)).CanCreateInstance());

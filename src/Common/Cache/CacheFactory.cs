@@ -16,14 +16,19 @@ namespace VALRELIO.Runtime.Common.Cache
         /// 缓存实例的值，cacheType或者filettype
         /// </summary>
         private static readonly IDictionary<string, ICacheAdapter> CacheDic = new Dictionary<string, ICacheAdapter>();
+
+        /// <summary>
+        /// Set only after both tables are filled, so no thread reads them while they are being built.
+        /// </summary>
+        private static volatile bool _loaded;
         
         public static ICache GetInstance(string name = null)
         {
-            if (CacheTypeDic.Count == 0)
+            if (!_loaded)
             {
                 lock (CacheTypeDic)
                 {
-                    if (CacheTypeDic.Count == 0)
+                    if (!_loaded)
                     {
                         CacheConfigSection cacheConfig = VALRELIOConfigurationManager.GetSection<CacheConfigSection>();
                         #region CacheConfig
@@ -60,6 +65,7 @@ namespace VALRELIO.Runtime.Common.Cache
                         {
                             CacheTypeDic[MemoryCache] = new MemoryCacheAdapter();
                         }
+                        _loaded = true;
 
                     }
                 }

@@ -23,6 +23,7 @@ namespace VALRELIO.Runtime.Common.Cache
             catch (Exception ee)
             {
                 Console.WriteLine(ee.Message);
+                throw;
             }
         }
 

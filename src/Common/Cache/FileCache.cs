@@ -28,27 +28,30 @@ namespace VALRELIO.Runtime.Common.Cache
 
         public FileCache(string name, NameValueCollection config = null)
         {
-            if (instances.ContainsKey(name))
+            lock (instances)
             {
-                currentcahce = instances[name];
-            }
-            else
-            {
-                currentcahce = new FileCacheItem(name);
-                if (config != null)
+                if (instances.ContainsKey(name))
                 {
-                    if (config["FileCachePath"] != null)
-                    {
-                        currentcahce.CachePath = config["FileCachePath"];
-
-                    }
-
-                    if (config["CacheSubDirs"] != null)
-                    {
-                        currentcahce.CacheSubDirs = int.Parse(config["CacheSubDirs"]);
-                    }
+                    currentcahce = instances[name];
                 }
-                instances.Add(name, currentcahce);
+                else
+                {
+                    currentcahce = new FileCacheItem(name);
+                    if (config != null)
+                    {
+                        if (config["FileCachePath"] != null)
+                        {
+                            currentcahce.CachePath = config["FileCachePath"];
+
+                        }
+
+                        if (config["CacheSubDirs"] != null)
+                        {
+                            currentcahce.CacheSubDirs = int.Parse(config["CacheSubDirs"]);
+                        }
+                    }
+                    instances.Add(name, currentcahce);
+                }
             }
         }
 
@@ -102,13 +105,13 @@ namespace VALRELIO.Runtime.Common.Cache
                 return value;
             }
 
-            return new CacheItem(value.Key, value.Value);
+            return new CacheItem(value.Key, cacheObj);
         }
 
         public override object AddOrGetExisting(string key, object value, System.Runtime.Caching.CacheItemPolicy policy, string regionName = null)
         {
             var item = new CacheItem(key, value);
-            return AddOrGetExisting(item, policy);
+            return AddOrGetExisting(item, policy).Value;
         }
 
         public override object Get(string key, string regionName = null)
@@ -130,6 +133,11 @@ namespace VALRELIO.Runtime.Common.Cache
             else
             {
                 obj = SerializeHelper.DeserializeFromBinary(typeof(FileCache_Model), FileModel.FilePath);
+                //滑动过期的缓存，每次读取后从此时起重新计算失效时间
+                if (FileModel.SlidingExpiration != ObjectCache.NoSlidingExpiration)
+                {
+                    FileModel.ExpirationTime = DateTimeOffset.Now.Add(FileModel.SlidingExpiration);
+                }
             }            
 
             return obj;
@@ -195,7 +203,9 @@ namespace VALRELIO.Runtime.Common.Cache
 
         public override void Set(string key, object value, System.Runtime.Caching.CacheItemPolicy policy, string regionName = null)
         {
-            Set(key, value, policy.AbsoluteExpiration);
+            // A sliding expiration first runs from now; Get moves it on with every read.
+            Set(key, value, policy.SlidingExpiration == ObjectCache.NoSlidingExpiration ? policy.AbsoluteExpiration : DateTimeOffset.Now.Add(policy.SlidingExpiration));
+            currentcahce[key].SlidingExpiration = policy.SlidingExpiration;
         }
 
         public override IDictionary<string, object> GetValues(IEnumerable<string> keys, string regionName = null)

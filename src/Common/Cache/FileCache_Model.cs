@@ -20,6 +20,15 @@ namespace VALRELIO.Runtime.Common.Cache
             set { _ExpirationTime = value; }
             get { return _ExpirationTime; }
         }
+        private TimeSpan _SlidingExpiration;
+        /// <summary>
+        /// 缓存滑动过期时间，为零时不滑动
+        /// </summary>
+        public TimeSpan SlidingExpiration
+        {
+            set { _SlidingExpiration = value; }
+            get { return _SlidingExpiration; }
+        }
         private string _filePath;
         /// <summary>
         /// 缓存文件路径

@@ -36,8 +36,8 @@ namespace VALRELIO.Runtime.Common.Cache
 
         public static void SerializeToXmlFile(object obj, string path, System.IO.FileMode mode)
         {
-            System.IO.FileStream fileStream = new System.IO.FileStream(path, mode);
             System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(obj.GetType());
+            System.IO.FileStream fileStream = new System.IO.FileStream(path, mode);
             try
             {
                 serializer.Serialize(fileStream, obj);

@@ -11,7 +11,7 @@ namespace VALRELIO.Runtime.Common.Crypto
         /// <summary>
         /// 使用RSA算法生成公私秘钥
         /// </summary>
-        public static void GenerateKeys(ref string publicKeyXml, ref string privateKeyXml, int keySize = 1024)
+        public static void GenerateKeys(ref string publicKeyXml, ref string privateKeyXml, int keySize = 2048)
         {
             RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(keySize);
 

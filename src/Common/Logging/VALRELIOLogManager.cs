@@ -123,6 +123,7 @@ namespace VALRELIO.Runtime.Common.Logging
                 {
                     return logConfigFile;
                 }
+                logConfigFile = null;
             }
 
             var configDirectory = VALRELIOConfigurationManager.TryGetPath(baseDirectory, LOG_CONFIG_NAME, null);

@@ -57,19 +57,27 @@ namespace VALRELIO.Runtime.Common.Logging
                         BaseLogRecord record;
                         if (_recordQueue.TryDequeue(out record))
                         {
-                            //查找合适日志输出对象
-                            var log = VALRELIOLogManager.LogConfig.LogRefs.FirstOrDefault(p => p.Name == record.LogType);
-                            if (log != null && log.OutputRefs != null)
+                            // A record that cannot be written, before the log configuration is
+                            // loaded or when a writer throws, is dropped; the thread goes on.
+                            try
                             {
-                                //在每个日志输出对应的文件中记录日志
-                                foreach (var output in log.OutputRefs)
+                                //查找合适日志输出对象
+                                var log = VALRELIOLogManager.LogConfig.LogRefs.FirstOrDefault(p => p.Name == record.LogType);
+                                if (log != null && log.OutputRefs != null)
                                 {
-                                    var fileWriter = VALRELIOConfigHelper.GetFileWriterObject(output.OutputName);
-                                    if (fileWriter != null)
+                                    //在每个日志输出对应的文件中记录日志
+                                    foreach (var output in log.OutputRefs)
                                     {
-                                        fileWriter.WriteFile(record);
+                                        var fileWriter = VALRELIOConfigHelper.GetFileWriterObject(output.OutputName);
+                                        if (fileWriter != null)
+                                        {
+                                            fileWriter.WriteFile(record);
+                                        }
                                     }
                                 }
+                            }
+                            catch
+                            {
                             }
                         }
                     }

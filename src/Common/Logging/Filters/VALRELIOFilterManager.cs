@@ -19,12 +19,13 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
 
         /// <summary>
         /// Call only after the log configuration section is loaded, since the configured filters
-        /// are read from it. Calling again rebuilds both tables from scratch.
+        /// are read from it. Calling again rebuilds both tables from scratch; the filter table is
+        /// built aside and then swapped in, so Enabled never sees it half filled.
         /// </summary>
         public static void LoadVALRELIOFilter()
         {
             _filterFactory.Clear();
-            _filters.Clear();
+            var filters = new Hashtable();
 
             // A filter whose type is not one of these keys goes to the default factory, which also
             // receives the type name.
@@ -34,11 +35,13 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
 
             var configs = VALRELIOLogManager.LogConfig;
 
-            _filters.Add("exception", CreateLogFilterCollection(configs.Logs.Exception.Filters));
+            filters.Add("exception", CreateLogFilterCollection(configs.Logs.Exception.Filters));
 
-            _filters.Add("system", CreateLogFilterCollection(configs.Logs.System.Filters));
+            filters.Add("system", CreateLogFilterCollection(configs.Logs.System.Filters));
 
-            _filters.Add("trace", CreateLogFilterCollection(configs.Logs.Trace.Filters));
+            filters.Add("trace", CreateLogFilterCollection(configs.Logs.Trace.Filters));
+
+            _filters = filters;
         }
 
         private static LogFilterCollection CreateLogFilterCollection(List<Filter> listFilter)

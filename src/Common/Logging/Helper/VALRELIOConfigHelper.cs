@@ -153,8 +153,17 @@ namespace VALRELIO.Runtime.Common.Logging.Helper
             ILogWriter logWriter = null;
             if (!string.IsNullOrEmpty(name))
             {
-                // Returns null for an empty name or a name that has no writer.
-                _cahcheFileWriter.TryGetValue(name, out logWriter);
+                // Returns null for an empty name or a name that has no writer. The read lock waits
+                // while InitOutputs rebuilds the table.
+                _outputLockSlim.EnterReadLock();
+                try
+                {
+                    _cahcheFileWriter.TryGetValue(name, out logWriter);
+                }
+                finally
+                {
+                    _outputLockSlim.ExitReadLock();
+                }
             }
             return logWriter;
         }

@@ -185,7 +185,11 @@ namespace VALRELIO.Runtime.Common.Logging.Model
             {
                 foreach (var exception in arr)
                 {
-                    messageBuilder.AppendLine(exception.Message);
+                    // A loader exception array may hold null entries.
+                    if (exception != null)
+                    {
+                        messageBuilder.AppendLine(exception.Message);
+                    }
                 }
             }
         }
