@@ -4,7 +4,7 @@ namespace VALRELIO.Runtime.Config
     {
         /// <summary>
         /// Each code is a six-digit number, then "$", then the code name. The numbers 000001 to
-        /// 000052 are all in use across the const and static fields, so a new code needs 000053 or
+        /// 000053 are all in use across the const and static fields, so a new code needs 000054 or
         /// higher.
         /// </summary>
         public const string NOT_FOUND_SYSTEM_MODULE = "000001$NOT_FOUND_SYSTEM_MODULE";
@@ -62,7 +62,7 @@ namespace VALRELIO.Runtime.Config
         /// These are static fields rather than const. Their values are read at run time instead of
         /// being copied into calling assemblies at compile time, and they can be reassigned.
         /// </summary>
-        public static string CONFIG_FILE_IS_NULL;
+        public static string CONFIG_FILE_IS_NULL = "000053$CONFIG_FILE_IS_NULL";
         public static string SECTIONCONFIG_FILE_NOT_EXIST = "000038$SECTIONCONFIG_FILE_NOT_EXIST";
         public static string SECTIONCONFIG_FILE_FORMAT_ERROR = "000039$SECTIONCONFIG_FILE_FORMAT_ERROR";
         public static string SECTIONCONFIG_TYPENAME_IS_NULL = "000040$SECTIONCONFIG_TYPENAME_IS_NULL";

@@ -47,11 +47,11 @@ namespace VALRELIO.Runtime.Config
                 {
                     try
                     {
-                        // The true argument makes a missing type throw, so it is logged here and
-                        // null is returned instead of the exception.
+                        // The true argument makes a missing type or assembly throw, so it is logged
+                        // here and null is returned instead of the exception.
                         return Type.GetType(section.TypeName, true);
                     }
-                    catch (TypeLoadException failex)
+                    catch (Exception failex) when (failex is TypeLoadException || failex is System.IO.FileNotFoundException)
                     {
                         VALRELIOLogManager.GetLogger<Section>().WriteExceptionLog(failex,  (m) => m("未找到指定的配置文件节点类型: [{0}]", section.TypeName));
                         return null;
@@ -90,9 +90,10 @@ namespace VALRELIO.Runtime.Config
 
             private Type t;
             /// <summary>
-            /// Carries no XML attribute, so it is written out as a child element; a Type value does
-            /// not round-trip through XmlSerializer.
+            /// Set only in code: XmlSerializer cannot handle a Type, so the member is left out of
+            /// the XML.
             /// </summary>
+            [XmlIgnore]
             public Type T
             {
                 get { return t; }

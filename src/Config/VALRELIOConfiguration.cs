@@ -81,7 +81,8 @@ namespace VALRELIO.Runtime.Config
 
         private VALRELIOConfiguration()
         {
-            this._configurationSections = new Dictionary<string, VALRELIOConfigurationSection>();
+            // Concurrent, since GetSection<T> may store a section while other threads read.
+            this._configurationSections = new System.Collections.Concurrent.ConcurrentDictionary<string, VALRELIOConfigurationSection>();
             this._xmlElementSections = new Dictionary<string, XmlElement>();
             // Sections start from the types marked with SectionAttribute in the assembly that
             // defines that attribute.
@@ -163,9 +164,17 @@ namespace VALRELIO.Runtime.Config
             else if (this._xmlElementSections.ContainsKey(sectionName))
             {
                 // The raw element is deserialized into T on first request and stored as a typed
-                // section, so later calls take the first branch.
-                XmlElement node = this._xmlElementSections[sectionName];
-                return (T)this.XmlElement2Section(node, sectionName, typeof(T));
+                // section, so later calls take the first branch. One thread at a time does it, so
+                // a second one takes the stored section rather than merging a copy into it.
+                lock (this._xmlElementSections)
+                {
+                    if (this._configurationSections.ContainsKey(sectionName))
+                    {
+                        return (T)this._configurationSections[sectionName];
+                    }
+                    XmlElement node = this._xmlElementSections[sectionName];
+                    return (T)this.XmlElement2Section(node, sectionName, typeof(T));
+                }
             }
             else
             {

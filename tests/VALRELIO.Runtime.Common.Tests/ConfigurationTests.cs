@@ -44,6 +44,7 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Equal(4, VALRELIOConfigurationManager.GetSection<TaskConfigSection>().ThreadCount);
             Assert.Equal("Demo", VALRELIOConfigurationManager.GetSection<ModulesConfig>().InnerList.Single().ModuleName);
             Assert.Equal("mq", VALRELIOConfigurationManager.GetSection<MessagingConfigSection>().Providers.Single().ProviderName);
+            Assert.Equal(TimeSpan.FromMinutes(30), VALRELIOConfigurationManager.GetSection<MessagingConfigSection>().Providers.Single().Client.TimeToReachQueue);
             Assert.Equal(PerformanceCounterScope.Default, VALRELIOConfigurationManager.GetSection<DiagnosticsSection>().Scope);
             Assert.True(VALRELIOConfigurationManager.GetSection<ExternalServiceConfigSection>().Enabled);
             Assert.Equal("main", VALRELIOConfigurationManager.GetSection<DasConfigSection>().Sequence.DataSourceName);
@@ -69,6 +70,8 @@ namespace VALRELIO.Runtime.Common.Tests
         public void SectionConfig_DeclaresApplicationSections()
         {
             Assert.Equal("tests", ((AppSection)VALRELIOConfigurationManager.GetSection("appSection")).Owner);
+            // A declared type whose assembly is not there leaves its element raw.
+            Assert.Equal("kept raw", ((XmlElement)VALRELIOConfigurationManager.GetSection("absent")).InnerText);
         }
 
         [Fact]

@@ -17,6 +17,7 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Equal("CFG_000008$CONFIG_FILE_NOT_EXIST", ex.FormattedErrorCode);
             Assert.Equal("CFG_000008", ex.FormattedErrorNumber);
             Assert.Equal(8, ex.ErrorNumber);
+            Assert.Equal(53, new VALRELIOConfigurationException(ConfigurationErrorCode.CONFIG_FILE_IS_NULL).ErrorNumber);
             Assert.Equal("未能找到配置文件[a.config]", ex.Message);
 
             var unknown = new VALRELIOCommonException("APP", "000009$NO_TEXT");

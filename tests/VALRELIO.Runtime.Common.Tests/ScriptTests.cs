@@ -165,6 +165,7 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Equal("default", engine.Run(null, "label"));
             Assert.Equal("ABC", engine.Run(null, "upper('abc')"));
             Assert.Equal(8.0, engine.Run(null, "twice(4)"));
+            Assert.Equal(9.0, engine.Run(null, "thrice(3)"));
             Assert.Equal(42.0, engine.Run(null, "answer()"));
             Assert.Equal("hi ann", engine.Run(null, "greet('ann')"));
             Assert.Equal("undefined", engine.Run(null, "typeof broken"));

@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 
@@ -158,8 +159,19 @@ namespace VALRELIO.Runtime.Config.Runtime
 	    /// <summary>
         /// 消息到达队列时间开始计算时间
 	    /// </summary>
-	    [XmlElement("timeToReachQueue")]
+	    [XmlIgnore]
 	    public TimeSpan TimeToReachQueue { get; set; }
+
+	    /// <summary>
+	    /// TimeToReachQueue as the XML element holds it, an xs:duration such as PT30M; XmlSerializer
+	    /// cannot read a TimeSpan itself.
+	    /// </summary>
+	    [XmlElement("timeToReachQueue")]
+	    public string TimeToReachQueueText
+	    {
+	        get { return XmlConvert.ToString(TimeToReachQueue); }
+	        set { TimeToReachQueue = XmlConvert.ToTimeSpan(value); }
+	    }
     }
 
     #endregion
