@@ -124,6 +124,14 @@ namespace VALRELIO.Runtime.Diagnostics
 			{
 				CodeAccessPermission.RevertAssert();
 			}
+			// Tracked so that Cleanup removes the instance when the domain unloads or the process exits.
+			if (result != null)
+			{
+				lock (_lockObject)
+				{
+					_counters.Add(result);
+				}
+			}
 		    return result;
 		}
 

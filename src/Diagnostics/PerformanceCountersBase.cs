@@ -113,6 +113,7 @@ namespace VALRELIO.Runtime.Diagnostics
                 }
                 catch(Exception) 
                 {
+                    PerformanceCounterUtils.ReleasePerformanceCounter(ref performanceCounter);
                     IGTPLog counterLogger = VALRELIOLogManager.GetLogger<MethodCallPerformanceCounters>();
                     counterLogger.WriteTraceLog(LogLevel.Error, m => m("创建性能计数器失败。categoryName:{0}, counterName:{1}, instanceName:{2}", CategoryName, CounterNames[i], InstanceName));
                     break;
@@ -131,8 +132,9 @@ namespace VALRELIO.Runtime.Diagnostics
 
         protected virtual void Dispose(bool disposing)
         {
-            // Counters are only released while the scope is not Off; otherwise the array is kept.
-            if (disposing && PerformanceCounterUtils.PerformanceCountersEnabled)
+            // Counters are released whatever the scope is now, since it may have turned Off after
+            // they were created.
+            if (disposing)
             {
                 // free managed resources
                 var counters = Counters;
