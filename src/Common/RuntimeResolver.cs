@@ -249,7 +249,7 @@ namespace VALRELIO.Runtime.Common
         /// 尝试获取程序集
         /// </summary>
         /// <param name="asmName"></param>
-        private static Assembly TryGetAssembly(AssemblyName asmName)
+        internal static Assembly TryGetAssembly(AssemblyName asmName)
         {
             try
             {

@@ -368,7 +368,12 @@ namespace VALRELIO.Runtime.Resources
             resource = GetResouceValue(context);
             if(resource == null)
             {
-                resource = GetAssemblyResouceValue(typeof(ResourceBundleManager).Assembly, context.ResouceName, context.ResouceId, context.Culture);
+                //2.再查找程序集中的资源：指定了程序集时在该程序集中，否则在本程序集中
+                var assembly = string.IsNullOrEmpty(context.Assembly) ? typeof(ResourceBundleManager).Assembly : RuntimeResolver.TryGetAssembly(new AssemblyName(context.Assembly));
+                if (assembly != null)
+                {
+                    resource = GetAssemblyResouceValue(assembly, context.ResouceName, context.ResouceId, context.Culture);
+                }
             }
 
             return resource;

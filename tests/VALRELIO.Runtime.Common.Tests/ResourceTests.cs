@@ -27,6 +27,8 @@ namespace VALRELIO.Runtime.Common.Tests
             Assert.Equal("用户标题", ResourceBundleManager.GetString("Demo|Title", ZhCn));
             Assert.Null(ResourceBundleManager.GetString("Demo|Missing", ZhCn));
             Assert.Equal("找不到缓存[x]的类型", ResourceBundleManager.GetString("Exception|CACHE_000003$CAN_NOT_FOUND_CACHE_TYPE", ZhCn, new object[] { "x" }));
+            // "::" names the assembly whose embedded resources are searched.
+            Assert.Equal("嵌入的说明：a", ResourceBundleManager.GetString("::VALRELIO.Runtime.Common.Tests.Embedded|Note", ZhCn, new object[] { "a" }));
         }
 
         [Fact]
