@@ -220,8 +220,8 @@ namespace VALRELIO.Runtime.Scripts
         private static ScriptEngineManager _manager;
 
         /// <summary>
-        /// Per-thread manager used in thread-local mode; each thread gets its own empty manager,
-        /// not the configured one.
+        /// Per-thread manager used in thread-local mode; each thread gets its own manager with only
+        /// a default engine, not the configured one.
         /// </summary>
         [ThreadStatic]
         //线程静态的ScriptEngineManager实例
@@ -234,13 +234,14 @@ namespace VALRELIO.Runtime.Scripts
         {
             get
             {
-                // In thread-local mode a manager is created lazily per thread and does not run
-                // Initialize, so it has no default engine.
+                // In thread-local mode a manager is created lazily per thread and, as Initialize
+                // does for the shared one, given its default engine.
                 if (RuntimeResolver.ThreadLocalMode)
                 {
                     if (_staticManager == null)
                     {
                         _staticManager = new ScriptEngineManager();
+                        _staticManager.RegisterEngine(DEFAULT, _engineFactory.CreateEngine());
                     }
                     return _staticManager;
                 }

@@ -256,7 +256,7 @@ namespace VALRELIO.Runtime.Scripts
             Delegate callDelegate = null;
             object objTarget = null;
             // For instance methods the type needs a public parameterless constructor; if creation
-            // fails objTarget stays null and CreateDelegate below then fails and is logged.
+            // fails it is logged and null is returned, so no delegate is bound to a null target.
             if (!isStatic)
             {
                 try
@@ -266,6 +266,7 @@ namespace VALRELIO.Runtime.Scripts
                 catch (Exception e)
                 {
                     logger.WriteExceptionLog(e, m => m("未能创建类型为【{0}】的实例，失败原因为:{1}", typeName, e.Message));
+                    return null;
                 }
             }
             // Any binding failure is logged and yields null rather than propagating.

@@ -45,6 +45,22 @@ namespace VALRELIO.Runtime.Common.Tests
         }
     }
 
+    /// <summary>An instance method on a type that has no parameterless constructor.</summary>
+    public class Tally
+    {
+        private readonly double _start;
+
+        public Tally(double start)
+        {
+            _start = start;
+        }
+
+        public double Next()
+        {
+            return _start + 1;
+        }
+    }
+
     public class Account
     {
         public string Owner = "ann";
@@ -126,6 +142,8 @@ namespace VALRELIO.Runtime.Common.Tests
             engine.SetFunction("add", "return a + b;", new List<string> { "a", "b" });
             engine.SetFunction("neg", new Func<double, double>(v => -v));
             Assert.Equal(-5.0, engine.Run(null, "neg(add(2, 3))"));
+            engine.SetFunction("tally", typeof(Tally).AssemblyQualifiedName, "Next", false);
+            Assert.Equal("undefined", engine.Run(null, "typeof tally"));
 
             _manager.SetFunction("mul", "return a * b;", new List<string> { "a", "b" });
             _manager.SetFunction("half", new Func<double, double>(v => v / 2));

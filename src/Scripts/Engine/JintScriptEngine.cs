@@ -147,12 +147,15 @@ namespace VALRELIO.Runtime.Scripts.Engine
         protected override void EngineChanged()
         {
             // Swapped to null before disposal so new calls rebuild the cache instead of using a
-            // disposed ThreadLocal.
-            ThreadLocal<WeakReference> t = _jintEngineThreadLocal;
-            _jintEngineThreadLocal = null;
-            if (t != null)
+            // disposed ThreadLocal; the lock keeps a call that is using it from seeing either.
+            lock (this)
             {
-                t.Dispose();
+                ThreadLocal<WeakReference> t = _jintEngineThreadLocal;
+                _jintEngineThreadLocal = null;
+                if (t != null)
+                {
+                    t.Dispose();
+                }
             }
         }
         #endregion
@@ -189,38 +192,35 @@ namespace VALRELIO.Runtime.Scripts.Engine
 
         private JintEngine GetJintEngineThreadLocal()
         {
-            if (_jintEngineThreadLocal == null)
+            // The ThreadLocal is built, read and replaced under a lock on this instance, so only
+            // one is built after each change and EngineChanged cannot drop it mid-call.
+            lock (this)
             {
-                // Double-checked creation under a lock on this instance so only one ThreadLocal is
-                // built after each change.
-                lock (this)
+                if (_jintEngineThreadLocal == null)
                 {
-                    if (_jintEngineThreadLocal == null)
+                    Init();
+                }
+                // The ThreadLocal factory supplies a fresh interpreter on a thread's first access.
+                var wr = _jintEngineThreadLocal.Value;
+                // IsAlive and Target are both checked because collection can happen between the two
+                // reads.
+                if (wr != null && wr.IsAlive)
+                {
+                    var j = wr.Target;
+                    if (j != null)
                     {
-                        Init();
+                        return (JintEngine)j;
                     }
                 }
+
+                // The previous interpreter was collected, so a new one is built and cached weakly
+                // again.
+                JintEngine newEngine = CreateRawJintEngine();
+
+                _jintEngineThreadLocal.Value = new WeakReference(newEngine);
+
+                return newEngine;
             }
-            // The ThreadLocal factory supplies a fresh interpreter on a thread's first access.
-            var wr = _jintEngineThreadLocal.Value;
-            // IsAlive and Target are both checked because collection can happen between the two
-            // reads.
-            if (wr != null && wr.IsAlive)
-            {
-                var j = wr.Target;
-                if (j != null)
-                {
-                    return (JintEngine)j;
-                }
-            }
-
-            // The previous interpreter was collected, so a new one is built and cached weakly
-            // again.
-            JintEngine newEngine = CreateRawJintEngine();
-
-            _jintEngineThreadLocal.Value = new WeakReference(newEngine);
-
-            return newEngine;
         }
 
         private void Init()
