@@ -9,7 +9,7 @@ namespace VALRELIO.Runtime.Config
     /// <summary>
     /// 自定义配置节点类型定义
     /// </summary>
-    [XmlRoot("sectionConfig", Namespace = "http://www.braletor.com/valrelio/6.0/xsd/section")]
+    [XmlRoot("sectionConfig", Namespace = SectionUtil.SectionNamespace)]
     [Serializable]
     public class SectionConfig
     {

@@ -114,7 +114,7 @@ namespace VALRELIO.Runtime.Config
                 XmlElement ele = doc.DocumentElement;
                 // Only files whose root is in the VALRELIO namespace are merged. Every *.xml file is
                 // still parsed first, so a malformed one fails the load.
-                if (ele.NamespaceURI != "http://www.braletor.com/valrelio/6.0/xsd")
+                if (ele.NamespaceURI != SectionUtil.ConfigNamespace)
                 {
                     continue;
                 }

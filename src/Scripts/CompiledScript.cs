@@ -66,7 +66,7 @@ namespace VALRELIO.Runtime.Scripts
                 logger.WriteTraceLog(LogLevel.Error, m => m("执行脚本出错:{0}", _scriptString));
                 // Every engine failure, including a VALRELIOScriptException already thrown, is
                 // wrapped again with this code and the script text.
-                throw new VALRELIOScriptException(ex, "000001$EXECUTE_SCRIPT_ERROR", _scriptString);
+                throw new VALRELIOScriptException(ex, ScriptErrorCode.EXECUTE_SCRIPT_ERROR, _scriptString);
             }
         }
 

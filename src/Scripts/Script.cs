@@ -379,7 +379,7 @@ namespace VALRELIO.Runtime.Scripts
             if (!_engineFactory.IsSupportJsFunction)
             {
                 logger.WriteTraceLog(LogLevel.Error, "不支持注册JS函数");
-                throw new VALRELIOScriptException("000002$NO_SUPPORT_REGISTER_JS_FUNCTION");
+                throw new VALRELIOScriptException(ScriptErrorCode.NO_SUPPORT_REGISTER_JS_FUNCTION);
             }
 
             // Global functions cannot be redefined; a duplicate name throws instead of replacing.
@@ -534,7 +534,7 @@ namespace VALRELIO.Runtime.Scripts
             if (configuration == null)
             {
                 logger.WriteTraceLog(LogLevel.Error, "传入配置对象参数为Null");
-                throw new VALRELIOConfigurationException("000025$CONFIG_IS_NULL");
+                throw new VALRELIOConfigurationException(ConfigurationErrorCode.CONFIG_IS_NULL);
             }
 
             // Always configures the shared manager, even in thread-local mode.

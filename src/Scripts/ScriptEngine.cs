@@ -181,7 +181,7 @@ namespace VALRELIO.Runtime.Scripts
             if (!IsSupportJsFunction)
             {
                 logger.WriteTraceLog(LogLevel.Error, "不支持注册JS函数");
-                throw new VALRELIOScriptException("000002$NO_SUPPORT_REGISTER_JS_FUNCTION");
+                throw new VALRELIOScriptException(ScriptErrorCode.NO_SUPPORT_REGISTER_JS_FUNCTION);
             }
             // Passing true lets a re-registration replace an existing function of the same name.
             SetFunction(name, new ScriptFunction(function, parameters), true);
@@ -354,7 +354,7 @@ namespace VALRELIO.Runtime.Scripts
                 logger.WriteTraceLog(LogLevel.Error, m => m("执行脚本出错:{0}", script));
                 // Wraps any failure, including script errors, in a script exception carrying the
                 // script text as the message parameter.
-                throw new VALRELIOScriptException(e, "000001$EXECUTE_SCRIPT_ERROR", script);
+                throw new VALRELIOScriptException(e, ScriptErrorCode.EXECUTE_SCRIPT_ERROR, script);
             }
         }
         #endregion

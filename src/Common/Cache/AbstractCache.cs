@@ -29,7 +29,7 @@ namespace VALRELIO.Runtime.Common.Cache
             if (value == null)
             {
                 logger.WriteTraceLog(LogLevel.Error, "缓存值为空");
-                throw new VALRELIOCacheException("000002$CAN_NOT_CACHE_NULL_VALUE", new object[] { key });
+                throw new VALRELIOCacheException(CacheErrorCode.CAN_NOT_CACHE_NULL_VALUE, new object[] { key });
             }
         }
 
@@ -93,7 +93,7 @@ namespace VALRELIO.Runtime.Common.Cache
             if (data == null)
             {
                 logger.WriteTraceLog(LogLevel.Error, "没有发现缓存值");
-                throw new VALRELIOCacheException("000001$NOT_FOUND_CACHE_OBJECT", new object[] { key });
+                throw new VALRELIOCacheException(CacheErrorCode.NOT_FOUND_CACHE_OBJECT, new object[] { key });
             }
             return data;
         }

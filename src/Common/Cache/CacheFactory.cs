@@ -42,7 +42,7 @@ namespace VALRELIO.Runtime.Common.Cache
                                     Type type = Type.GetType(config.CacheType);
                                     if (type == null)
                                     {
-                                        throw new VALRELIOCacheException("000003$CAN_NOT_FOUND_CACHE_TYPE", config.Name);
+                                        throw new VALRELIOCacheException(CacheErrorCode.CAN_NOT_FOUND_CACHE_TYPE, config.Name);
                                     }
                                     CacheTypeDic[config.Name] = Activator.CreateInstance(type, config) as ICacheAdapter;
                                 }

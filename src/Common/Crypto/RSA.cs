@@ -96,7 +96,7 @@ namespace VALRELIO.Runtime.Common.Crypto
 
         public static string RSAEncryptLongString(string plainText, RSACryptoServiceProvider publicKeyRSAProvider, ushort algorithm = ALGORITHM_3DES)
         {
-            if(algorithm != 1)
+            if(algorithm != ALGORITHM_3DES)
                 throw new Exception("目前不支持该加密算法：" + algorithm);
 
             byte[] byteAlgorithm = BitConverter.GetBytes(algorithm);

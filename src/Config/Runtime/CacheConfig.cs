@@ -13,7 +13,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// </summary>
     [Serializable]
     [Section("cacheConfig")]
-    [XmlRoot("cacheConfig", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("cacheConfig", Namespace = SectionUtil.ConfigNamespace)]
     public class CacheConfigSection : VALRELIOConfigurationSection
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// </summary>
     [Serializable]
     [Section("das")]
-    [XmlRoot("das", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("das", Namespace = SectionUtil.ConfigNamespace)]
     public class DasConfigSection : VALRELIOConfigurationSection
     {
         public override string SectionName

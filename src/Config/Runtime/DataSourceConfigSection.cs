@@ -8,7 +8,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 平台数据源配置节点类
     /// </summary>
     [Serializable]
-    [XmlRoot("ds", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("ds", Namespace = SectionUtil.ConfigNamespace)]
     [Section("ds")]
     public class DataSourceConfigSection : VALRELIOConfigurationSection
     {

@@ -9,7 +9,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 功能: 对事件信息的封装
     /// </summary>
     [Serializable]
-    [XmlRoot("subscriberConfig", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("subscriberConfig", Namespace = SectionUtil.ConfigNamespace)]
     [Section("subscriberConfig")]
     public class EventConfigSection : VALRELIOConfigurationSection
     {

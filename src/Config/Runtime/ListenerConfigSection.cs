@@ -8,7 +8,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// Log listener配置节点类
     /// </summary>
     [Serializable]
-    [XmlRoot("listener", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("listener", Namespace = SectionUtil.ConfigNamespace)]
     [Section("listener")]
     public class ListenerConfigSection : VALRELIOConfigurationSection
     {

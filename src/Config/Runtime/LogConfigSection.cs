@@ -10,7 +10,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 日志配置节点类
     /// </summary>
     [Serializable]
-    [XmlRoot("logConfig", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("logConfig", Namespace = SectionUtil.ConfigNamespace)]
     [Section("logConfig")]
     public class LogConfigSection : VALRELIOConfigurationSection
     {

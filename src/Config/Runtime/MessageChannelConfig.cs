@@ -10,7 +10,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// and XmlRoot names.
     /// </summary>
     [Serializable]
-	[XmlRoot("messaging", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+	[XmlRoot("messaging", Namespace = SectionUtil.ConfigNamespace)]
 	[Section("messaging")]
     public class MessagingConfigSection: VALRELIOConfigurationSection
     {

@@ -8,7 +8,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 命名SQL配置节点类
     /// </summary>
     [Serializable]
-    [XmlRoot("namedSql", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("namedSql", Namespace = SectionUtil.ConfigNamespace)]
     [Section("namedSql")]
     public class NamedSqlConfigSection : VALRELIOConfigurationSection
     {

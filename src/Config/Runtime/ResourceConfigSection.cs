@@ -10,7 +10,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     ///  数据层资源配置
     /// </summary>
     [Serializable]
-    [XmlRoot("resource", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("resource", Namespace = SectionUtil.ConfigNamespace)]
     [Section("resource")]
     public class ResourceConfigSection:VALRELIOConfigurationSection
     {

@@ -10,7 +10,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 脚本配置节点
     /// </summary>
     [Serializable]
-    [XmlRoot("script", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("script", Namespace = SectionUtil.ConfigNamespace)]
     [Section("script")]
     public class ScriptConfigSection:VALRELIOConfigurationSection
     {

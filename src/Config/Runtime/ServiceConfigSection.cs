@@ -10,7 +10,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 服务配置节点
     /// </summary>
     [Serializable]
-    [XmlRoot("internalService", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("internalService", Namespace = SectionUtil.ConfigNamespace)]
     [Section("internalService")]
     public class ServiceConfigSection : VALRELIOConfigurationSection
     {

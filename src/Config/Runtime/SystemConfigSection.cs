@@ -8,7 +8,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 代表平台系统级别的参数设置的配置节点
     /// 该节点总是被称为system
     /// </summary>
-    [XmlRoot("system",Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("system",Namespace = SectionUtil.ConfigNamespace)]
     [Section("system")]
     public class SystemConfigSection:VALRELIOConfigurationSection
     {

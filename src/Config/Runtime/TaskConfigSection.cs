@@ -8,7 +8,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// </summary>
     [Serializable]
     [Section("taskConfig")]
-    [XmlRoot("taskConfig", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("taskConfig", Namespace = SectionUtil.ConfigNamespace)]
     public class TaskConfigSection : VALRELIOConfigurationSection
     {
         /// <summary>

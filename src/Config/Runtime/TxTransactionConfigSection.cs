@@ -7,7 +7,7 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 平台的事务配置节点
     /// </summary>
     [Serializable]
-    [XmlRoot("txTransaction", Namespace = "http://www.braletor.com/valrelio/6.0/xsd")]
+    [XmlRoot("txTransaction", Namespace = SectionUtil.ConfigNamespace)]
     [Section("txTransaction")]
     public class TxTransactionConfigSection : VALRELIOConfigurationSection
     {
