@@ -36,15 +36,14 @@ namespace VALRELIO.Runtime.Common
         }
 
         /// <summary>
-        /// Start of the current week at midnight local time. The variable is named monday, but the
-        /// result depends on the configured first day.
+        /// Start of the current week at midnight local time; the week starts on the configured
+        /// first day.
         /// </summary>
         public static DateTime GetAppFirstDayOfWeek()
         {
             var today = DateTime.Today;
             var appFirstDayOffset = GetAppFirstDayOffset(today);
-            var monday = today.AddDays(-appFirstDayOffset);
-            return monday;
+            return today.AddDays(-appFirstDayOffset);
         }
         #endregion
 

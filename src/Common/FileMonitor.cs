@@ -148,8 +148,7 @@ namespace VALRELIO.Runtime.Common
                     {
                         _lock.ExitWriteLock();
                     }
-                    var others = deletedFileCollections.ToArray();
-                    this.OnFileDeleted(others);
+                    this.OnFileDeleted(deletedFileCollections.ToArray());
                 }
             }
             finally

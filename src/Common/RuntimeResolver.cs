@@ -62,8 +62,7 @@ namespace VALRELIO.Runtime.Common
                 return defaultType;
             }
 
-            Type type = ResolveRuntimeType(qualifiedTypeName, false) ?? defaultType;
-            return type;
+            return ResolveRuntimeType(qualifiedTypeName, false) ?? defaultType;
         }
 
         /// <summary>
@@ -75,8 +74,7 @@ namespace VALRELIO.Runtime.Common
         /// <returns>运行期解析到的Type类型</returns>
         public static Type ResolveRuntimeType(string assemblyName, string fullName, Type defaultType)
         {
-            Type resultType = ResolveRuntimeType(assemblyName, fullName, false) ?? defaultType;
-            return resultType;
+            return ResolveRuntimeType(assemblyName, fullName, false) ?? defaultType;
         }
 
         /// <summary>

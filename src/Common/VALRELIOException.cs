@@ -24,15 +24,15 @@ namespace VALRELIO.Runtime.Common
         }
 
         protected VALRELIOException(string errorCode, object[] parameters)
-            : this((Exception)null, errorCode, parameters)
+            : this(null, errorCode, parameters)
         {
         }
 
         protected VALRELIOException(Exception innerException, string errorCode, object[] parameters)
             : base(null, innerException)
         {
-            this.Data["ErrorCode"] = (object)errorCode;
-            this.Data["Parameters"] = (object)(parameters ?? EmptyParameters);
+            this.Data["ErrorCode"] = errorCode;
+            this.Data["Parameters"] = parameters ?? EmptyParameters;
         }
 
         public int ErrorNumber

@@ -268,9 +268,9 @@ namespace VALRELIO.Runtime.Config
                 // This is the qualified name, so a prefixed element is looked up with its prefix.
                 string name = node.Name;
 
-                object obj = this._sectionConfig.GetSectionTypeName(name);
+                Type sectionType = this._sectionConfig.GetSectionTypeName(name);
 
-                if (obj == null)
+                if (sectionType == null)
                 {
                     // An unknown name keeps the raw element. A later file with the same name
                     // replaces it rather than merging.
@@ -278,7 +278,7 @@ namespace VALRELIO.Runtime.Config
                 }
                 else
                 {
-                    this.XmlElement2Section(node, name, obj as Type);
+                    this.XmlElement2Section(node, name, sectionType);
                 }
             }
         }

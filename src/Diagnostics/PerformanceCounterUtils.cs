@@ -78,9 +78,8 @@ namespace VALRELIO.Runtime.Diagnostics
 		internal static PerformanceCounter GetPerformanceCounter(string categoryName, string perfCounterName, string instanceName,
 			PerformanceCounterInstanceLifetime instanceLifetime)
 		{
-			PerformanceCounter result = null;
             if (!PerformanceCountersEnabled && !MinimalPerformanceCountersEnabled)
-                return result;
+                return null;
 
 			return GetPerformanceCounterInternal(categoryName, perfCounterName, instanceName, instanceLifetime);
 		}

@@ -203,7 +203,7 @@ namespace VALRELIO.Runtime.Diagnostics
         {
             // Returns -1 when the native call fails or throws; callers treat a negative value as
             // no start time.
-            Int64 rt; ;
+            Int64 rt;
             try
             {
                 if (!PerformanceCounterUtils.QueryPerformanceCounter(out rt))

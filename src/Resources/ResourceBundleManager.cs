@@ -124,7 +124,6 @@ namespace VALRELIO.Runtime.Resources
         private static ResouceInfo ReadResouce(string fileName)
         {
             var resouceInfo = new ResouceInfo() { ResourceFileName = fileName };
-            var dir = Path.GetDirectoryName(fileName);
 
             ResourceSet resourceSet = new ResourceSet(new ResXResourceReader(fileName));
             resouceInfo.ResourceSet = resourceSet;
@@ -133,8 +132,7 @@ namespace VALRELIO.Runtime.Resources
 
         private static string GetResourceFileName(Assembly assembly, string resouceName)
         {
-            var resourceFileName = assembly.GetName().Name + "." + resouceName; ;
-            return resourceFileName;
+            return assembly.GetName().Name + "." + resouceName;
         }
 
         /// <summary>

@@ -648,7 +648,7 @@ namespace VALRELIO.Runtime.Scripts
                                 {
                                     ScriptFunctionUtils.RegisterScriptFunctionDelegate(mi, scriptFunction);
                                 }
-                            };
+                            }
                         });
 
                 }));
@@ -665,7 +665,7 @@ namespace VALRELIO.Runtime.Scripts
                 // Entries with blank names are skipped and logged, not raised.
                 if (string.IsNullOrWhiteSpace(function.Name))
                 {
-                    logger.WriteTraceLog(LogLevel.Info, String.Format("注册为脚本函数的函数名称不能为null或仅包含空白字符的字符串"));
+                    logger.WriteTraceLog(LogLevel.Info, "注册为脚本函数的函数名称不能为null或仅包含空白字符的字符串");
                     continue;
                 }
                 callback(function.Name, function.FunctionBody, function.Arguments);

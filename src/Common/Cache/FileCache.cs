@@ -86,7 +86,7 @@ namespace VALRELIO.Runtime.Common.Cache
         {
             object cacheObj = Get(key);
 
-            if (Get(key) == null)
+            if (cacheObj == null)
             {
                 Set(key, value, absoluteExpiration);
                 return value;

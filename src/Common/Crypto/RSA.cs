@@ -117,7 +117,7 @@ namespace VALRELIO.Runtime.Common.Crypto
 
             string s3DES_RSA = Convert.ToBase64String(RSAEncrypt(byteData, publicKeyRSAProvider), Base64FormattingOptions.None);
 
-            return s3DES_RSA.ToString() + "|" + strEncrypted;
+            return s3DES_RSA + "|" + strEncrypted;
         }
 
         public static string RSADecryptLongString2(string cipherText, string privateKeyXml)

@@ -69,8 +69,7 @@ namespace VALRELIO.Runtime.Scripts.Engine
             // Keeps the source text with the compiled program for logging in the compiled Run
             // overload.
             Program p = JintEngine.Compile(script, debug);
-            CompiledScript compiledScript = new CompiledScript(p, script, this);
-            return compiledScript;
+            return new CompiledScript(p, script, this);
         }
         /// <summary>
         /// 执行未编译的脚本
@@ -225,11 +224,7 @@ namespace VALRELIO.Runtime.Scripts.Engine
 
         private void Init()
         {
-            _jintEngineThreadLocal = new ThreadLocal<WeakReference>(() =>
-            {
-                var rawEngine = CreateRawJintEngine();
-                return new WeakReference(rawEngine);
-            });
+            _jintEngineThreadLocal = new ThreadLocal<WeakReference>(() => new WeakReference(CreateRawJintEngine()));
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace VALRELIO.Runtime.Validation.Validators
             IGTPLog logger = VALRELIOLogManager.GetLogger(validatedType);
             try
             {
-                _wrappedValidator.DoValidate((object)objectToValidate, currentTarget, validationUri, validationResults);
+                _wrappedValidator.DoValidate(objectToValidate, currentTarget, validationUri, validationResults);
                 // IsValid is read after the wrapped validator has written into the shared results.
                 if (validationResults.IsValid)
                 {

@@ -24,8 +24,7 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
                 {
                     // Needs a public constructor taking one string; null is returned on failure or
                     // when the type is not an IGTPFilter.
-                    var filter = Activator.CreateInstance(t, condition) as IGTPFilter;
-                    return filter;
+                    return Activator.CreateInstance(t, condition) as IGTPFilter;
                 }
                 catch
                 {

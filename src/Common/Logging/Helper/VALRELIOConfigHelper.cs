@@ -117,9 +117,7 @@ namespace VALRELIO.Runtime.Common.Logging.Helper
 
         private static ILogWriter CreateDefaultFileWriter(string fileName)
         {
-            ILogWriter logWriter = new FileWriter("", fileName, "day");
-
-            return logWriter;
+            return new FileWriter("", fileName, "day");
         }
 
         private static ILogWriter CreateFileWriter(Type type, List<Argument> args)

@@ -199,7 +199,7 @@ namespace VALRELIO.Runtime.Common.Logging.Model
         /// </summary>
         public override string GetHeader()
         {
-            var result = BuildRecordString(new string[] {                
+            return BuildRecordString(new string[] {                
                 "RequestID", 
                 "UserID", 
                 "ExceptionType", 
@@ -212,13 +212,11 @@ namespace VALRELIO.Runtime.Common.Logging.Model
                 "Message", 
                 "StackTrace"
             }, true);
-
-            return result;
         }
 
         public override string GetContent()
         {
-            var result = BuildRecordString(new object[] {
+            return BuildRecordString(new object[] {
                 this.RequestID,
                 this.UserID,                
                 this.ExceptionType,
@@ -231,7 +229,6 @@ namespace VALRELIO.Runtime.Common.Logging.Model
                 this.EscapeSpecialChar(this.Message),                
                 this.EscapeSpecialChar(this.Details)
             }, false);
-            return result;
         }
     }
 
@@ -257,22 +254,18 @@ namespace VALRELIO.Runtime.Common.Logging.Model
 
         public override string GetContent()
         {
-            var result = BuildRecordString(new object[] {
+            return BuildRecordString(new object[] {
                 this.LogLevel, 
                 this.EscapeSpecialChar(this.Description)       
             }, false);
-
-            return result;
         }
 
         public override string GetHeader()
         {
-            var result = BuildRecordString(new string[] {
+            return BuildRecordString(new string[] {
                 "LogLevel", 
                 "Description"
             }, true);
-
-            return result;
         }
     }
 
@@ -348,7 +341,7 @@ namespace VALRELIO.Runtime.Common.Logging.Model
 
         public override string GetContent()
         {
-            var result = BuildRecordString(new object[] {                
+            return BuildRecordString(new object[] {                
                 this.LogLevel, 
                 this.TraceType,
                 this.GroupId, 
@@ -357,13 +350,11 @@ namespace VALRELIO.Runtime.Common.Logging.Model
                 this.ThreadID, 
                 this.UserID
             }, false);
-
-            return result;
         }
 
         public override string GetHeader()
         {
-            var result = BuildRecordString(new string[] {                
+            return BuildRecordString(new string[] {                
                 "LogLevel", 
                 "TraceType",
                 "GroupId",
@@ -372,8 +363,6 @@ namespace VALRELIO.Runtime.Common.Logging.Model
                 "ThreadID", 
                 "UserID"
             }, true);
-
-            return result;
         }
 
         private static long _sequenceSeed = 0;
