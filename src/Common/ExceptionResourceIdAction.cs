@@ -12,5 +12,5 @@ namespace VALRELIO.Runtime.Common
     /// <param name="key">错误编号</param>
     /// <param name="cultureInfo">区置</param>
     /// <returns>转化后的错误数据</returns>
-    public delegate string ExceptionResourceIdAction(String key, CultureInfo cultureInfo, IDictionary<String, String> _metadtaCache);
+    public delegate string ExceptionResourceIdAction(String key, CultureInfo cultureInfo, IDictionary<String, String> metadataCache);
 }

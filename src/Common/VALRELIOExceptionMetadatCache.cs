@@ -13,7 +13,7 @@ namespace VALRELIO.Runtime.Common
 		/// A static dictionary shared by all threads, so a concurrent one. AddMetadata overwrites an
 		/// existing key.
 		/// </summary>
-		private static IDictionary<string, String> _metadtaCache = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+		private static IDictionary<string, String> _metadataCache = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
         private static ExceptionResourceIdAction _action = null;
 
 		/// <summary>
@@ -28,7 +28,7 @@ namespace VALRELIO.Runtime.Common
 			// left to the action.
 			if (_action == null)
 				return null;
-			return _action(key, cultureInfo, _metadtaCache );
+			return _action(key, cultureInfo, _metadataCache );
 		}
 
 		public static void Init(ExceptionResourceIdAction action)
@@ -38,7 +38,7 @@ namespace VALRELIO.Runtime.Common
 
 	    public static void AddMetadata(string resourceKey, string value)
 	    {
-	        _metadtaCache[resourceKey] = value;
+	        _metadataCache[resourceKey] = value;
 	    }
 	}
 }

@@ -13,7 +13,7 @@ namespace VALRELIO.Runtime.Common.Cache
         /// <summary>
         /// 一个应用程序域可以有多个FileCache对象
         /// </summary>
-        private FileCacheItem currentcahce = null;
+        private FileCacheItem currentCache = null;
 
         private static object lockObj = new object();
 
@@ -32,25 +32,25 @@ namespace VALRELIO.Runtime.Common.Cache
             {
                 if (instances.ContainsKey(name))
                 {
-                    currentcahce = instances[name];
+                    currentCache = instances[name];
                 }
                 else
                 {
-                    currentcahce = new FileCacheItem(name);
+                    currentCache = new FileCacheItem(name);
                     if (config != null)
                     {
                         if (config["FileCachePath"] != null)
                         {
-                            currentcahce.CachePath = config["FileCachePath"];
+                            currentCache.CachePath = config["FileCachePath"];
 
                         }
 
                         if (config["CacheSubDirs"] != null)
                         {
-                            currentcahce.CacheSubDirs = int.Parse(config["CacheSubDirs"]);
+                            currentCache.CacheSubDirs = int.Parse(config["CacheSubDirs"]);
                         }
                     }
-                    instances.Add(name, currentcahce);
+                    instances.Add(name, currentCache);
                 }
             }
         }
@@ -72,7 +72,7 @@ namespace VALRELIO.Runtime.Common.Cache
         /// <returns></returns>
         public override bool Contains(string key, string regionName = null)
         {
-            return currentcahce.Contains(key);
+            return currentCache.Contains(key);
         }
         /// <summary>
         /// 如果存在该key的缓存对象，则返回，如不存在，则插入
@@ -116,9 +116,9 @@ namespace VALRELIO.Runtime.Common.Cache
 
         public override object Get(string key, string regionName = null)
         {
-            if (currentcahce[key] == null) 
+            if (currentCache[key] == null) 
                 return null;
-            FileCache_Model FileModel = currentcahce[key] as FileCache_Model;
+            FileCache_Model FileModel = currentCache[key] as FileCache_Model;
             FileInfo file = new FileInfo(FileModel.FilePath);
             if (!file.Exists)
                 return null;
@@ -154,22 +154,22 @@ namespace VALRELIO.Runtime.Common.Cache
         private string GetFilePath(string key)
         {
             string path = "";
-            if (!string.IsNullOrEmpty(currentcahce.CahceName))
+            if (!string.IsNullOrEmpty(currentCache.CahceName))
             {
-                path += "\\" + currentcahce.CahceName;
+                path += "\\" + currentCache.CahceName;
             }
-            if (currentcahce.CacheSubDirs != 0)
+            if (currentCache.CacheSubDirs != 0)
             {
-                int num = Math.Abs(key.GetHashCode()) % currentcahce.CacheSubDirs;
-                path = path + @"\" + num.ToString();
+                int subDir = Math.Abs(key.GetHashCode()) % currentCache.CacheSubDirs;
+                path = path + @"\" + subDir.ToString();
             }
-            string[] str2 = key.Split(new char[] { '.' });
+            string[] parts = key.Split(new char[] { '.' });
 
-            for (int i = 0; i < str2.Length; i++)
+            for (int i = 0; i < parts.Length; i++)
             {
-                path += @"\" + str2[i];
+                path += @"\" + parts[i];
             }
-            path = DirectoryHelper.GetMapPath(currentcahce.CachePath) + path + ".cache";
+            path = DirectoryHelper.GetMapPath(currentCache.CachePath) + path + ".cache";
             return path;
         }
 
@@ -190,8 +190,8 @@ namespace VALRELIO.Runtime.Common.Cache
                 FileModel.CreateTime = DateTime.Now;
                 FileModel.ExpirationTime = absoluteExpiration;
                 FileModel.FilePath = filePath;
-                currentcahce.Remove(key);
-                currentcahce.Add(key, FileModel);
+                currentCache.Remove(key);
+                currentCache.Add(key, FileModel);
                 SerializeHelper.SerializeToBinary(value, filePath);
             }
         }
@@ -205,7 +205,7 @@ namespace VALRELIO.Runtime.Common.Cache
         {
             // A sliding expiration first runs from now; Get moves it on with every read.
             Set(key, value, policy.SlidingExpiration == ObjectCache.NoSlidingExpiration ? policy.AbsoluteExpiration : DateTimeOffset.Now.Add(policy.SlidingExpiration));
-            currentcahce[key].SlidingExpiration = policy.SlidingExpiration;
+            currentCache[key].SlidingExpiration = policy.SlidingExpiration;
         }
 
         public override IDictionary<string, object> GetValues(IEnumerable<string> keys, string regionName = null)
@@ -233,10 +233,10 @@ namespace VALRELIO.Runtime.Common.Cache
             {
                 try
                 {
-                    if (currentcahce.Contains(key))
+                    if (currentCache.Contains(key))
                     {
-                        var path = currentcahce[key].FilePath;
-                        currentcahce.Remove(key);
+                        var path = currentCache[key].FilePath;
+                        currentCache.Remove(key);
                         FileInfo file = new FileInfo(path);
                         if (file.Exists)
                         {
@@ -262,7 +262,7 @@ namespace VALRELIO.Runtime.Common.Cache
         /// <returns></returns>
         public override long GetCount(string regionName = null)
         {
-            return currentcahce.Count;
+            return currentCache.Count;
         }
 
         public override System.Runtime.Caching.DefaultCacheCapabilities DefaultCacheCapabilities
@@ -272,14 +272,14 @@ namespace VALRELIO.Runtime.Common.Cache
 
         public override string Name
         {
-            get { return currentcahce.CahceName; }
+            get { return currentCache.CahceName; }
         }
 
         public override object this[string key]
         {
             get
             {
-                return currentcahce[key];
+                return currentCache[key];
             }
             set
             {

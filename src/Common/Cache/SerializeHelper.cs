@@ -12,10 +12,10 @@ namespace VALRELIO.Runtime.Common.Cache
         public static void SerializeToBinary(object obj, string path, System.IO.FileMode mode)
         {
             System.IO.FileStream fileStream = new System.IO.FileStream(path, mode);
-            System.Runtime.Serialization.Formatters.Binary.BinaryFormatter foo = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+            System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
             try
             { 
-                foo.Serialize(fileStream, obj);
+                formatter.Serialize(fileStream, obj);
             }
             catch (System.Runtime.Serialization.SerializationException sEx)
             {

@@ -129,7 +129,7 @@ namespace VALRELIO.Runtime.Common.Crypto
         {
             string[] parts = cipherText.Split('|');
             string strRSA = parts[0];
-            string narrowedValue = parts[1];
+            string str3DES = parts[1];
 
             byte[] byteCipherText = RSADecrypt(Convert.FromBase64String(strRSA), RSAProvider);
             var algorithm = BitConverter.ToUInt16(byteCipherText, 0);
@@ -147,7 +147,7 @@ namespace VALRELIO.Runtime.Common.Crypto
             string result = string.Empty;
             if (algorithm == ALGORITHM_3DES)
             {
-                result = Decrypt_3DES(narrowedValue, key3DES);
+                result = Decrypt_3DES(str3DES, key3DES);
             }
 
             if (strMD5 != _cryptoMD5_Hex(result, Encoding.Unicode))

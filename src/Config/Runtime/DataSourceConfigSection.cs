@@ -37,13 +37,12 @@ namespace VALRELIO.Runtime.Config.Runtime
         /// Entries from the incoming section come first; Union keeps the first of each equal pair,
         /// so an incoming data source replaces a local one with the same Name.
         /// </summary>
-        protected override void DoMerge(VALRELIOConfigurationSection a)
+        protected override void DoMerge(VALRELIOConfigurationSection section)
         {
-            var section = a as DataSourceConfigSection;
-            var array = section.DataSources;
+            var other = section as DataSourceConfigSection;
             // Union also drops duplicate names inside either array, keeping the earliest
             // occurrence.
-            DataSources = array.Union(dataSources, new DataSourceComparer<DataSource>()).ToArray();
+            DataSources = other.DataSources.Union(dataSources, new DataSourceComparer<DataSource>()).ToArray();
         }
 
         /// <summary>

@@ -34,20 +34,20 @@ namespace VALRELIO.Runtime.Config.Runtime
         {
             // The cast throws if the section is not a ScriptConfigSection, unlike the "as" casts
             // in other sections.
-            var tmp = (ScriptConfigSection)section;
-            foreach (var variable in tmp.Variables)
+            var other = (ScriptConfigSection)section;
+            foreach (var variable in other.Variables)
             {
                 Variables.Remove(variable.Name);
                 Variables.Add(variable);
             }
-            foreach (var function in tmp.ScriptFunctions)
+            foreach (var function in other.ScriptFunctions)
             {
                 ScriptFunctions.Remove(function.Name);
                 ScriptFunctions.Add(function);
             }
             // Assemblies are appended without a duplicate check, so an assembly listed in two
             // files appears twice.
-            ScriptAssemblies.AddRange(tmp.ScriptAssemblies);
+            ScriptAssemblies.AddRange(other.ScriptAssemblies);
         }
 
         /// <summary>

@@ -37,12 +37,12 @@ namespace VALRELIO.Runtime.Config.Runtime
         /// A later setting with the same key replaces the local one and moves to the end of the
         /// collection.
         /// </summary>
-        protected override void DoMerge(VALRELIOConfigurationSection a)
+        protected override void DoMerge(VALRELIOConfigurationSection section)
         {
-            var section = (a as SystemConfigSection).AppSettings;
+            var settings = (section as SystemConfigSection).AppSettings;
             // Throws if the incoming section is not a SystemConfigSection or has a null
             // AppSettings.
-            foreach (var item in section)
+            foreach (var item in settings)
             {
                 if (AppSettings.Contains(item.Key))
                 {

@@ -37,13 +37,13 @@ namespace VALRELIO.Runtime.Scripts.Expression
         public static void InitializeScriptContext(IScriptContext ctx)
         {
             // With no factory set, $C is still defined with a null value.
-            var iitem = _contextFactory != null ?
+            var expressionContext = _contextFactory != null ?
                 _contextFactory.CreateExpressionContext() :
                 null;
 
             ctx.SetParameter(
                 "$C",
-                iitem);
+                expressionContext);
         }
     }
 }

@@ -201,7 +201,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
             {
                 if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
-                    this.InnnerWriteTraceLog(-1, TraceType.Default, logLevel, new FormatMessageCallbackFormattedMessage(callback));
+                    this.InnerWriteTraceLog(-1, TraceType.Default, logLevel, new FormatMessageCallbackFormattedMessage(callback));
                 }
             }
             catch
@@ -215,7 +215,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
             {
                 if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
-                    this.InnnerWriteTraceLog(-1, TraceType.Default, logLevel, message);
+                    this.InnerWriteTraceLog(-1, TraceType.Default, logLevel, message);
                 }
             }
             catch
@@ -229,7 +229,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
             {
                 if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
-                    this.InnnerWriteTraceLog(beginLogKey, TraceType.End, logLevel, new FormatMessageCallbackFormattedMessage(callback));
+                    this.InnerWriteTraceLog(beginLogKey, TraceType.End, logLevel, new FormatMessageCallbackFormattedMessage(callback));
                 }
             }
             catch
@@ -243,7 +243,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
             {
                 if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
-                    this.InnnerWriteTraceLog(beginLogKey, TraceType.End, logLevel, message);
+                    this.InnerWriteTraceLog(beginLogKey, TraceType.End, logLevel, message);
                 }
             }
             catch
@@ -251,7 +251,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
             }
         }
 
-        private long InnnerWriteTraceLog(long beginLogKey, TraceType traceType, LogLevel logLevel, object message)
+        private long InnerWriteTraceLog(long beginLogKey, TraceType traceType, LogLevel logLevel, object message)
         {
             var logRecord = new TraceLogRecord(traceType, message, logLevel, this.RequestID, this.UserID, HostName, beginLogKey, this.GetCurrentModuleName());
             VALRELIOLogManager.PushLog(logRecord);
@@ -266,7 +266,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
             {
                 if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
-                    return this.InnnerWriteTraceLog(-1, TraceType.Begin, logLevel, new FormatMessageCallbackFormattedMessage(callback));
+                    return this.InnerWriteTraceLog(-1, TraceType.Begin, logLevel, new FormatMessageCallbackFormattedMessage(callback));
                 }
             }
             catch
@@ -285,7 +285,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
             {
                 if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
-                    return this.InnnerWriteTraceLog(-1, TraceType.Begin, logLevel, message);
+                    return this.InnerWriteTraceLog(-1, TraceType.Begin, logLevel, message);
                 }
             }
             catch

@@ -125,21 +125,21 @@ namespace VALRELIO.Runtime.Common.Logging.FileWriters
             // Directories must exist before the FileStream opens the file.
             CreateDirectory();
 
-            string tempPathEx="";
+            string folderPath="";
             switch (_pattern)
             { 
                 case "day":
                     // Day pattern: base/2024/3/log_7.log, numbers not zero-padded.
-                    tempPathEx = Path.Combine(tempPath, _writeDateTime.Year.ToString(), _writeDateTime.Month.ToString());
+                    folderPath = Path.Combine(tempPath, _writeDateTime.Year.ToString(), _writeDateTime.Month.ToString());
                     break;
 
                 case "hour":
                     // Hour pattern: base/2024/3/7/log_14.log.
-                    tempPathEx = Path.Combine(tempPath, _writeDateTime.Year.ToString(), _writeDateTime.Month.ToString(), _writeDateTime.Day.ToString());
+                    folderPath = Path.Combine(tempPath, _writeDateTime.Year.ToString(), _writeDateTime.Month.ToString(), _writeDateTime.Day.ToString());
                     break;
 
             }
-            string fullPath = Path.Combine(tempPathEx, GetFileName());
+            string fullPath = Path.Combine(folderPath, GetFileName());
 
             
             return fullPath; 
@@ -152,26 +152,26 @@ namespace VALRELIO.Runtime.Common.Logging.FileWriters
         private void CreateDirectory()
         {
             string tempPath = GetPath();
-            string tempPathEx;
+            string yearPath;
             
-            tempPathEx = Path.Combine(tempPath, _writeDateTime.Year.ToString());
-            if (!Directory.Exists(tempPathEx))
+            yearPath = Path.Combine(tempPath, _writeDateTime.Year.ToString());
+            if (!Directory.Exists(yearPath))
             {
-                Directory.CreateDirectory(tempPathEx);
+                Directory.CreateDirectory(yearPath);
             }
-            string tempPathExTemp=Path.Combine(tempPathEx, _writeDateTime.Month.ToString());
-            if (!Directory.Exists(tempPathExTemp))
+            string monthPath=Path.Combine(yearPath, _writeDateTime.Month.ToString());
+            if (!Directory.Exists(monthPath))
             {
-                Directory.CreateDirectory(tempPathExTemp);
+                Directory.CreateDirectory(monthPath);
             }
 
             // The day folder is needed only for the hour pattern.
             if (_pattern == "hour")
             {
-                string tempPathExTempHour=Path.Combine(tempPathExTemp, _writeDateTime.Day.ToString());
-                if (!Directory.Exists(tempPathExTempHour))
+                string dayPath=Path.Combine(monthPath, _writeDateTime.Day.ToString());
+                if (!Directory.Exists(dayPath))
                 {
-                    Directory.CreateDirectory(tempPathExTempHour);
+                    Directory.CreateDirectory(dayPath);
                 }
             }
         }
@@ -211,12 +211,11 @@ namespace VALRELIO.Runtime.Common.Logging.FileWriters
                 _writeDateTime = log.CreateTime;
                 string fullPath = GetCurrentFileName();
 
-                // The flag is true when the file does not exist yet; in that case the header is
-                // written first.
-                var exists = false;
+                // A new file gets the header first.
+                var isNewFile = false;
                 if (!File.Exists(fullPath))
                 {
-                    exists = true;
+                    isNewFile = true;
                 }
 
                 var msg = log.GetContent();
@@ -226,7 +225,7 @@ namespace VALRELIO.Runtime.Common.Logging.FileWriters
                 {
                     using (StreamWriter sw = new StreamWriter(fs, Encoding.UTF8))
                     {
-                        if (exists)
+                        if (isNewFile)
                         {
                             sw.WriteLine(log.GetHeader());
                         }

@@ -11,8 +11,8 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
         /// <summary>
         /// * matches any run of name characters and ? matches exactly one.
         /// </summary>
-        private static string _pattern1 = "[_0-9a-zA-Z.]*";
-        private static string _pattern2 = "[_0-9a-zA-Z.]{1}";
+        private static string _anyCharsPattern = "[_0-9a-zA-Z.]*";
+        private static string _oneCharPattern = "[_0-9a-zA-Z.]{1}";
         private static char _conditionSplit = ';';
 
         /// <summary>
@@ -90,11 +90,11 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
                 {
                     condition = condition.Substring(2);
                     // Dots are left unescaped, so they match any character.
-                    string pattern = condition.Replace("*", _pattern1).Replace("?", _pattern2) + "$";//向后匹配
+                    string pattern = condition.Replace("*", _anyCharsPattern).Replace("?", _oneCharPattern) + "$";//向后匹配
                     return Regex.IsMatch(inputValue, pattern, RegexOptions.IgnoreCase);
                 }
                 else if (condition.Contains("*") || condition.Contains("?"))
-                    return Regex.IsMatch(inputValue, "^" + condition.Replace("*", _pattern1).Replace("?", _pattern2) + "$");
+                    return Regex.IsMatch(inputValue, "^" + condition.Replace("*", _anyCharsPattern).Replace("?", _oneCharPattern) + "$");
                 // Plain conditions require an exact, case-sensitive match.
                 return condition == inputValue;
             }

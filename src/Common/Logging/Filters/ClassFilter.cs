@@ -8,7 +8,7 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
     /// </summary>
     internal class ClassFilter : AbstractVALRELIOFilter
     {
-        private string[] condtions;
+        private string[] conditions;
 
         /// <summary>
         /// 构造函数
@@ -17,7 +17,7 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
         public ClassFilter(string condition)
         {
             // A null condition leaves conditions null, and then nothing passes.
-            condtions = GetArray(condition);
+            conditions = GetArray(condition);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
             // Includes base types, so a condition on a base class also matches its subclasses.
             GetInheritClass(listType,context.Type);
             
-            return EnablePass(condtions, listType.ToArray());
+            return EnablePass(conditions, listType.ToArray());
         }
 
         /// <summary>

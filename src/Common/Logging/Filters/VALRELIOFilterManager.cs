@@ -125,11 +125,11 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
 
     internal class ModuleFilter : AbstractVALRELIOFilter
     {
-        private string[] condtions;
+        private string[] conditions;
 
         public ModuleFilter(string condition)
         {
-            condtions = this.GetArray(condition);
+            conditions = this.GetArray(condition);
         }
 
         public override bool EnableLog(FilterContext context)
@@ -139,7 +139,7 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
             if (string.IsNullOrEmpty(moduleName))
                 return false;
 
-            return EnablePass(condtions, moduleName);
+            return EnablePass(conditions, moduleName);
         }
     }
 
@@ -153,23 +153,23 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
 
     internal class UserFilter : AbstractVALRELIOFilter
     {
-        private string[] condtions;
+        private string[] conditions;
 
         public UserFilter(string condition)
         {
-            condtions = this.GetArray(condition);
+            conditions = this.GetArray(condition);
         }
 
         public override bool EnableLog(FilterContext context)
         {
             // Without a session context the user is compared as "0".
-            var userName = "0";
+            var userId = "0";
             if (DataContextManager.SessionContext != null)
             {
-                userName = DataContextManager.SessionContext.UserID.ToString();
+                userId = DataContextManager.SessionContext.UserID.ToString();
             }
 
-            return EnablePass(condtions, userName);
+            return EnablePass(conditions, userId);
         }
     }
 

@@ -18,7 +18,7 @@ namespace VALRELIO.Runtime.Common.Logging.Helper
     /// </summary>
     internal class VALRELIOConfigHelper
     {
-        private static Dictionary<string, ILogWriter> _cahcheFileWriter = new Dictionary<string, ILogWriter>();
+        private static Dictionary<string, ILogWriter> _cacheFileWriter = new Dictionary<string, ILogWriter>();
 
         private static ReaderWriterLockSlim _outputLockSlim = new ReaderWriterLockSlim();
 
@@ -60,7 +60,7 @@ namespace VALRELIO.Runtime.Common.Logging.Helper
             _outputLockSlim.EnterWriteLock();
             try
             {
-                _cahcheFileWriter.Clear();
+                _cacheFileWriter.Clear();
 
                 var config = VALRELIOLogManager.LogConfig;
 
@@ -82,9 +82,9 @@ namespace VALRELIO.Runtime.Common.Logging.Helper
                     {
                         logWriter = CreateFileWriter(type, item.Args);
                         // When two outputs share a name, the first one that builds is kept.
-                        if (logWriter != null && !_cahcheFileWriter.ContainsKey(item.Name))
+                        if (logWriter != null && !_cacheFileWriter.ContainsKey(item.Name))
                         {
-                            _cahcheFileWriter.Add(item.Name, logWriter);
+                            _cacheFileWriter.Add(item.Name, logWriter);
                         }
                     }
                     catch
@@ -100,11 +100,11 @@ namespace VALRELIO.Runtime.Common.Logging.Helper
                 {
                     foreach (var outputRef in item.OutputRefs)
                     {
-                        if (!_cahcheFileWriter.ContainsKey(outputRef.OutputName))
+                        if (!_cacheFileWriter.ContainsKey(outputRef.OutputName))
                         {
                             logWriter = CreateDefaultFileWriter(outputRef.OutputName);
 
-                            _cahcheFileWriter.Add(outputRef.OutputName, logWriter);
+                            _cacheFileWriter.Add(outputRef.OutputName, logWriter);
                         }
                     }
                 }
@@ -156,7 +156,7 @@ namespace VALRELIO.Runtime.Common.Logging.Helper
                 _outputLockSlim.EnterReadLock();
                 try
                 {
-                    _cahcheFileWriter.TryGetValue(name, out logWriter);
+                    _cacheFileWriter.TryGetValue(name, out logWriter);
                 }
                 finally
                 {
