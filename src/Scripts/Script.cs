@@ -541,9 +541,9 @@ namespace VALRELIO.Runtime.Scripts
             ScriptEngineManager manager = _manager;
 
             // With no script section the existing setup is kept as is.
-            if (configuration.IsExistSection("script") == false)
+            if (configuration.IsExistSection(SectionUtil.SCRIPT_SECTION) == false)
             {
-                logger.WriteTraceLog(LogLevel.Info, m => m("配置文件中未找到系统配置组:{0}。不进行任何配置操作。", "script"));
+                logger.WriteTraceLog(LogLevel.Info, m => m("配置文件中未找到系统配置组:{0}。不进行任何配置操作。", SectionUtil.SCRIPT_SECTION));
                 return;
             }
             // Clearing drops every named engine and global before the configuration is reloaded.

@@ -12,8 +12,8 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// AddSection keys by SectionName.
     /// </summary>
     [Serializable]
-    [Section("cacheConfig")]
-    [XmlRoot("cacheConfig", Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.CACHE_SECTION)]
+    [XmlRoot(SectionUtil.CACHE_SECTION, Namespace = SectionUtil.ConfigNamespace)]
     public class CacheConfigSection : VALRELIOConfigurationSection
     {
         /// <summary>
@@ -41,7 +41,7 @@ namespace VALRELIO.Runtime.Config.Runtime
         {
             get
             {
-                return "cacheConfig";
+                return SectionUtil.CACHE_SECTION;
             }
         }
 

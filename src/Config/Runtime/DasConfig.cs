@@ -7,15 +7,15 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// As with cacheConfig, the Section name, the XmlRoot and SectionName must all be "das".
     /// </summary>
     [Serializable]
-    [Section("das")]
-    [XmlRoot("das", Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.DAS_SECTION)]
+    [XmlRoot(SectionUtil.DAS_SECTION, Namespace = SectionUtil.ConfigNamespace)]
     public class DasConfigSection : VALRELIOConfigurationSection
     {
         public override string SectionName
         {
             get
             {
-                return "das";
+                return SectionUtil.DAS_SECTION;
             }
         }
 

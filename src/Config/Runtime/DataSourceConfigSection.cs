@@ -8,8 +8,8 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 平台数据源配置节点类
     /// </summary>
     [Serializable]
-    [XmlRoot("ds", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("ds")]
+    [XmlRoot(SectionUtil.DS_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.DS_SECTION)]
     public class DataSourceConfigSection : VALRELIOConfigurationSection
     {
         /// <summary>
@@ -24,7 +24,7 @@ namespace VALRELIO.Runtime.Config.Runtime
 
         public override string SectionName
         {
-            get { return "ds"; }
+            get { return SectionUtil.DS_SECTION; }
         }
         [XmlArray("dataSources"), XmlArrayItem("dataSource")]
         public DataSource[] DataSources

@@ -7,8 +7,8 @@ using System.Xml.Serialization;
 namespace VALRELIO.Runtime.Config.Runtime
 {
     [Serializable]
-    [XmlRoot("diagnostics", Namespace = VALRELIOConfigurationConstants.XsdNamespace600)]
-    [Section("diagnostics")]
+    [XmlRoot(SectionUtil.DIAGNOSTICS_SECTION, Namespace = VALRELIOConfigurationConstants.XsdNamespace600)]
+    [Section(SectionUtil.DIAGNOSTICS_SECTION)]
     public class DiagnosticsSection : VALRELIOConfigurationSection
     {
         private PerformanceCounterScope _scope;
@@ -16,7 +16,7 @@ namespace VALRELIO.Runtime.Config.Runtime
 
         public override string SectionName
         {
-            get { return "diagnostics"; }
+            get { return SectionUtil.DIAGNOSTICS_SECTION; }
         }
 
         [XmlElement("scope")]

@@ -9,8 +9,8 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 功能: 对事件信息的封装
     /// </summary>
     [Serializable]
-    [XmlRoot("subscriberConfig", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("subscriberConfig")]
+    [XmlRoot(SectionUtil.SUBSCRIBER_CONFIG_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.SUBSCRIBER_CONFIG_SECTION)]
     public class EventConfigSection : VALRELIOConfigurationSection
     {
         /// <summary>
@@ -25,7 +25,7 @@ namespace VALRELIO.Runtime.Config.Runtime
 
         public override string SectionName
         {
-            get { return "subscriberConfig"; }
+            get { return SectionUtil.SUBSCRIBER_CONFIG_SECTION; }
         }
 
         [XmlArray(ElementName = "eventGroups")]

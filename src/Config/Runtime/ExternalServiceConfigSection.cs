@@ -4,13 +4,13 @@ using System.Xml.Serialization;
 namespace VALRELIO.Runtime.Config.Runtime
 {
     [Serializable]
-    [XmlRoot("externalService", Namespace = VALRELIOConfigurationConstants.XsdNamespace600)]
-    [Section("externalService")]
+    [XmlRoot(SectionUtil.EXTERNAL_SERVICE_SECTION, Namespace = VALRELIOConfigurationConstants.XsdNamespace600)]
+    [Section(SectionUtil.EXTERNAL_SERVICE_SECTION)]
     public class ExternalServiceConfigSection : VALRELIOConfigurationSection
     {
         public override string SectionName
         {
-            get { return "externalService"; }
+            get { return SectionUtil.EXTERNAL_SERVICE_SECTION; }
         }
 
         [XmlElement("enabled")]

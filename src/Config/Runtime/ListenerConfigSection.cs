@@ -8,15 +8,15 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// Log listener配置节点类
     /// </summary>
     [Serializable]
-    [XmlRoot("listener", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("listener")]
+    [XmlRoot(SectionUtil.LISTENER_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.LISTENER_SECTION)]
     public class ListenerConfigSection : VALRELIOConfigurationSection
     {
         private Handler[] handlers;
 
         public override string SectionName
         {
-            get { return "listener"; }
+            get { return SectionUtil.LISTENER_SECTION; }
         }
 
         public ListenerConfigSection()

@@ -10,13 +10,13 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 日志配置节点类
     /// </summary>
     [Serializable]
-    [XmlRoot("logConfig", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("logConfig")]
+    [XmlRoot(SectionUtil.LOG_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.LOG_SECTION)]
     public class LogConfigSection : VALRELIOConfigurationSection
     {
         public override string SectionName
         {
-            get { return "logConfig"; }
+            get { return SectionUtil.LOG_SECTION; }
         }
         /// <summary>
         /// Every child is created up front so code reading the logs, outputs or logRefs never meets

@@ -10,13 +10,13 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// and XmlRoot names.
     /// </summary>
     [Serializable]
-	[XmlRoot("messaging", Namespace = SectionUtil.ConfigNamespace)]
-	[Section("messaging")]
+	[XmlRoot(SectionUtil.MESSAGING_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+	[Section(SectionUtil.MESSAGING_SECTION)]
     public class MessagingConfigSection: VALRELIOConfigurationSection
     {
 	    public override string SectionName
 	    {
-		    get { return "messaging"; }
+		    get { return SectionUtil.MESSAGING_SECTION; }
 	    }
 
 	    /// <summary>

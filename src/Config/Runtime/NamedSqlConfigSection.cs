@@ -8,14 +8,14 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 命名SQL配置节点类
     /// </summary>
     [Serializable]
-    [XmlRoot("namedSql", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("namedSql")]
+    [XmlRoot(SectionUtil.NAMEDSQL_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.NAMEDSQL_SECTION)]
     public class NamedSqlConfigSection : VALRELIOConfigurationSection
     {
 
         public override string SectionName
         {
-            get { return "namedSql"; }
+            get { return SectionUtil.NAMEDSQL_SECTION; }
         }
         /// <summary>
         /// 配置加载器

@@ -10,13 +10,13 @@ namespace VALRELIO.Runtime.Config.Runtime
     ///  数据层资源配置
     /// </summary>
     [Serializable]
-    [XmlRoot("resource", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("resource")]
+    [XmlRoot(SectionUtil.RESOURCE_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.RESOURCE_SECTION)]
     public class ResourceConfigSection:VALRELIOConfigurationSection
     {
         public override string SectionName
         {
-            get { return "resource"; }
+            get { return SectionUtil.RESOURCE_SECTION; }
         }
 
         /// <summary>

@@ -10,8 +10,8 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 脚本配置节点
     /// </summary>
     [Serializable]
-    [XmlRoot("script", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("script")]
+    [XmlRoot(SectionUtil.SCRIPT_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.SCRIPT_SECTION)]
     public class ScriptConfigSection:VALRELIOConfigurationSection
     {
         /// <summary>
@@ -56,7 +56,7 @@ namespace VALRELIO.Runtime.Config.Runtime
         /// </summary>
         public override string SectionName
         {
-            get { return "script"; }
+            get { return SectionUtil.SCRIPT_SECTION; }
         }
         /// <summary>
         /// 平台脚本变量

@@ -10,14 +10,14 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 服务配置节点
     /// </summary>
     [Serializable]
-    [XmlRoot("internalService", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("internalService")]
+    [XmlRoot(SectionUtil.INTERNALSERVICE_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.INTERNALSERVICE_SECTION)]
     public class ServiceConfigSection : VALRELIOConfigurationSection
     {
 
         public override string SectionName
         {
-            get { return "internalService"; }
+            get { return SectionUtil.INTERNALSERVICE_SECTION; }
         }
 
         /// <summary>

@@ -8,8 +8,8 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 代表平台系统级别的参数设置的配置节点
     /// 该节点总是被称为system
     /// </summary>
-    [XmlRoot("system",Namespace = SectionUtil.ConfigNamespace)]
-    [Section("system")]
+    [XmlRoot(SectionUtil.SYSTEM_SECTION,Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.SYSTEM_SECTION)]
     public class SystemConfigSection:VALRELIOConfigurationSection
     {
         public SystemConfigSection()
@@ -21,7 +21,7 @@ namespace VALRELIO.Runtime.Config.Runtime
 
         public override string SectionName
         {
-            get { return "system"; }
+            get { return SectionUtil.SYSTEM_SECTION; }
         }
 
         [XmlElement("language")]

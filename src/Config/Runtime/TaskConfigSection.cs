@@ -7,8 +7,8 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// VALRELIO 任务配置节
     /// </summary>
     [Serializable]
-    [Section("taskConfig")]
-    [XmlRoot("taskConfig", Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.SCHEDULE_SECTION)]
+    [XmlRoot(SectionUtil.SCHEDULE_SECTION, Namespace = SectionUtil.ConfigNamespace)]
     public class TaskConfigSection : VALRELIOConfigurationSection
     {
         /// <summary>
@@ -24,7 +24,7 @@ namespace VALRELIO.Runtime.Config.Runtime
         /// </summary>
         public override String SectionName
         {
-            get { return "taskConfig"; }
+            get { return SectionUtil.SCHEDULE_SECTION; }
         }
 
         /// <summary>

@@ -7,14 +7,14 @@ namespace VALRELIO.Runtime.Config.Runtime
     /// 平台的事务配置节点
     /// </summary>
     [Serializable]
-    [XmlRoot("txTransaction", Namespace = SectionUtil.ConfigNamespace)]
-    [Section("txTransaction")]
+    [XmlRoot(SectionUtil.TXTRANSACTION_SECTION, Namespace = SectionUtil.ConfigNamespace)]
+    [Section(SectionUtil.TXTRANSACTION_SECTION)]
     public class TxTransactionConfigSection : VALRELIOConfigurationSection
     {
 
         public override string SectionName
         {
-            get { return "txTransaction"; }
+            get { return SectionUtil.TXTRANSACTION_SECTION; }
         }
 
         /// <summary>

@@ -157,7 +157,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (!EnabledLog("exception", exception.GetType()))
+                if (!EnabledLog(LogCategory.EXCEPTION, exception.GetType()))
                 {
                     VALRELIOLogManager.PushLog(new ExceptionLogRecord(exception, message, this.RequestID, this.UserID, this.GetCurrentModuleName()));
                 }
@@ -171,7 +171,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (EnabledLog("system", VALRELIOLogManager.LogConfig.Logs.System, logLevel))
+                if (EnabledLog(LogCategory.SYSTEM, VALRELIOLogManager.LogConfig.Logs.System, logLevel))
                 {
                     VALRELIOLogManager.PushLog(new SystemLogRecord(message, logLevel, this.GetCurrentModuleName()));
                 }
@@ -185,7 +185,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (EnabledLog("system", VALRELIOLogManager.LogConfig.Logs.System, logLevel))
+                if (EnabledLog(LogCategory.SYSTEM, VALRELIOLogManager.LogConfig.Logs.System, logLevel))
                 {
                     VALRELIOLogManager.PushLog(new SystemLogRecord(new FormatMessageCallbackFormattedMessage(callback), logLevel, this.GetCurrentModuleName()));
                 }
@@ -199,7 +199,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
+                if (EnabledLog(LogCategory.TRACE, VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
                     this.InnerWriteTraceLog(-1, TraceType.Default, logLevel, new FormatMessageCallbackFormattedMessage(callback));
                 }
@@ -213,7 +213,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
+                if (EnabledLog(LogCategory.TRACE, VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
                     this.InnerWriteTraceLog(-1, TraceType.Default, logLevel, message);
                 }
@@ -227,7 +227,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
+                if (EnabledLog(LogCategory.TRACE, VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
                     this.InnerWriteTraceLog(beginLogKey, TraceType.End, logLevel, new FormatMessageCallbackFormattedMessage(callback));
                 }
@@ -241,7 +241,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
+                if (EnabledLog(LogCategory.TRACE, VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
                     this.InnerWriteTraceLog(beginLogKey, TraceType.End, logLevel, message);
                 }
@@ -264,7 +264,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
+                if (EnabledLog(LogCategory.TRACE, VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
                     return this.InnerWriteTraceLog(-1, TraceType.Begin, logLevel, new FormatMessageCallbackFormattedMessage(callback));
                 }
@@ -283,7 +283,7 @@ namespace VALRELIO.Runtime.Common.Logging.Factory
         {
             try
             {
-                if (EnabledLog("trace", VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
+                if (EnabledLog(LogCategory.TRACE, VALRELIOLogManager.LogConfig.Logs.Trace, logLevel))
                 {
                     return this.InnerWriteTraceLog(-1, TraceType.Begin, logLevel, message);
                 }

@@ -35,11 +35,11 @@ namespace VALRELIO.Runtime.Common.Logging.Filters
 
             var configs = VALRELIOLogManager.LogConfig;
 
-            filters.Add("exception", CreateLogFilterCollection(configs.Logs.Exception.Filters));
+            filters.Add(LogCategory.EXCEPTION, CreateLogFilterCollection(configs.Logs.Exception.Filters));
 
-            filters.Add("system", CreateLogFilterCollection(configs.Logs.System.Filters));
+            filters.Add(LogCategory.SYSTEM, CreateLogFilterCollection(configs.Logs.System.Filters));
 
-            filters.Add("trace", CreateLogFilterCollection(configs.Logs.Trace.Filters));
+            filters.Add(LogCategory.TRACE, CreateLogFilterCollection(configs.Logs.Trace.Filters));
 
             _filters = filters;
         }

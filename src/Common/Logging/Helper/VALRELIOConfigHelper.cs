@@ -30,9 +30,9 @@ namespace VALRELIO.Runtime.Common.Logging.Helper
 
         private static void InitLogRefs()
         {
-            CreateLogRefs("exception");
-            CreateLogRefs("system");
-            CreateLogRefs("trace");
+            CreateLogRefs(LogCategory.EXCEPTION);
+            CreateLogRefs(LogCategory.SYSTEM);
+            CreateLogRefs(LogCategory.TRACE);
         }
 
         private static void CreateLogRefs(string category)

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using VALRELIO.Runtime.Config.Runtime;
 
 namespace VALRELIO.Runtime.Common.Logging.Model
 {
@@ -99,7 +100,7 @@ namespace VALRELIO.Runtime.Common.Logging.Model
     {
         public override string LogType
         {
-            get { return "exception"; }
+            get { return LogCategory.EXCEPTION; }
         }
 
         public string MehtodName { get; set; }
@@ -237,7 +238,7 @@ namespace VALRELIO.Runtime.Common.Logging.Model
     {
         public override string LogType
         {
-            get { return "system"; }
+            get { return LogCategory.SYSTEM; }
         }
 
         public SystemLogRecord(object message, LogLevel logLevel, string moduleName)
@@ -274,7 +275,7 @@ namespace VALRELIO.Runtime.Common.Logging.Model
     {
         public override string LogType
         {
-            get { return "trace"; }
+            get { return LogCategory.TRACE; }
         }
 
         /// <summary>
